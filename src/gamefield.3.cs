@@ -218,54 +218,7 @@ public partial class gamefield : MonoBehaviour {
     }
 
     IEnumerator move_loose_blocks() {
-        for (int temp_y = 1; temp_y < field_y; temp_y++) {
-            // 999 means no target row is pending for this column.
-            int tempInt = 999;
-            for (int temp_x = 0; temp_x < field_x; temp_x++) {
-                if (!((game_stone)gamefield_array.GetValue(temp_x, temp_y)).deleted) {
-                    // Walks down past deleted or temporarily destroyed cells to find the lowest
-                    // row this stone can fall to, never below row 0.
-                    while ((((game_stone)gamefield_array.GetValue(temp_x, (temp_y - 1 > 0 ? temp_y - 1 : 0))).deleted || ((game_stone)gamefield_array.GetValue(temp_x, (temp_y - 1 > 0 ? temp_y - 1 : 0))).tempDestroy) && temp_y - 1 > 0) {
-                        temp_y--;
-                    }
-                    if (((game_stone)gamefield_array.GetValue(temp_x, (temp_y - 1 > 0 ? temp_y - 1 : 0))).deleted || ((game_stone)gamefield_array.GetValue(temp_x, (temp_y - 1 > 0 ? temp_y - 1 : 0))).tempDestroy) {
-                        if (tempInt == 999) tempInt = temp_y;
-                        for (int i = (temp_y + 1 < field_y - 1 ? temp_y + 1 : field_y - 1); i < field_y; i++) {
-                            // A locked or null cell above stops the fall; the search skips to it
-                            // so nothing drops through it.
-                            if (((game_stone)gamefield_array.GetValue(temp_x, i)).is_locked || (game_stone)gamefield_array.GetValue(temp_x, i) == (game_stone)null) {
-                                temp_y = i;
-                                tempInt = temp_y;
-                                break;
-                            }
-                        }
-                        if (((game_stone)gamefield_array.GetValue(temp_x, temp_y)).is_locked || (game_stone)gamefield_array.GetValue(temp_x, temp_y) == (game_stone)null) {
-                            continue;
-                        }
-                        // The stone only moves when its target row lies below it; otherwise it is
-                        // re-seated where it is.
-                        if ((tempInt - temp_y) > 0) {
-                            ((game_stone) gamefield_array.GetValue(temp_x, temp_y)).fixit(temp_x, tempInt, true,
-                                ((game_stone) gamefield_array.GetValue(temp_x, tempInt)).type);
-                            tempInt = 999;
-                        } else ((game_stone)gamefield_array.GetValue(temp_x, temp_y)).fixit(temp_x, temp_y);
-                    } else ((game_stone)gamefield_array.GetValue(temp_x, temp_y)).fixit(temp_x, temp_y);
-                } else {
-                    ((game_stone)gamefield_array.GetValue(temp_x, temp_y)).tempDestroy = false;
-                    gamefield_destroy_mask[temp_x, temp_y] = false;
-                    while (temp_y - 1 > 0 && ((game_stone)gamefield_array.GetValue(temp_x, temp_y - 1)).deleted) {
-                        temp_y--;
-                    }
-                    if (((game_stone)gamefield_array.GetValue(temp_x, temp_y - 1 > 0 ? temp_y - 1 : 0)).tempDestroy) continue;
-                    if (!((game_stone)gamefield_array.GetValue(temp_x, temp_y)).deleted) {
-                        if (tempInt == 999) tempInt = temp_y;
-                        ((game_stone) gamefield_array.GetValue(temp_x, temp_y)).fixit(temp_x, tempInt, true,
-                            ((game_stone) gamefield_array.GetValue(temp_x, tempInt)).type);
-                    } else ((game_stone)gamefield_array.GetValue(temp_x, temp_y)).fixit(temp_x, temp_y);
-                }
-            }
-        }
-        yield return null;
+        return new drop_stones_generator(this).GetEnumerator();
     }
 
     private void start_with_corect_multiplier() {
@@ -392,56 +345,6 @@ public partial class gamefield : MonoBehaviour {
     }
 
     public IEnumerator show_points(int points, Vector3 position, bool multi, Vector2 multi_vec) {
-        Vector2 mm = new Vector2(multi_vec.x, multi_vec.y);
-        // The score counts up by 10 per block worth of points: 6 per frame for the first second,
-        // then 1 per frame. It stops after two seconds even if the full amount has not been added.
-        int points_up = (int) (points / points_a_block);
-        int current_score_up = current_score + (10 * points_up);
-        float timer_time = Time.time;
-        float start_time = timer_time;
-        float total_time = start_time;
-        while (current_score_up > current_score) {
-            timer_time += Time.deltaTime;
-            total_time += Time.deltaTime;
-            if (timer_time > start_time + 2) break;
-            if (total_time < start_time + 1) {
-                current_score += 6;
-            } else {
-                current_score++;
-            }
-            do_scores();
-            yield return null;
-        }
-        if (points > 0) {
-            // Only scores above one block are reduced by the class flags: a quarter for the first
-            // flag, then half again for the second.
-            if (points > points_a_block) {
-                if ((bool)map_js.interface_window.classes.GetValue(0)) {
-                    points = (int)(points / 4);
-                }
-                if ((bool)map_js.interface_window.classes.GetValue(1)) {
-                    points = (int)(points / 2);
-                }
-            }
-            if (multi) {
-                GameObject multiplier_txt = Instantiate(map_js.multiplier, new Vector3(position.x + 0.5f,position.y + 0.5f,0), Quaternion.identity) as GameObject;
-                TextMesh multiplier_tm = multiplier_txt.GetComponent<TextMesh>();
-                TextMesh shade_tm = multiplier_txt.transform.GetChild(0).GetComponent<TextMesh>();
-                // The label shows multi_vec.y + 1, so the value (0,1) set by multiplier_to_tile
-                // shows x2.
-                multiplier_tm.text = "x" + ((int)multi_vec.y + 1 == 0 ? "1" : ((int)multi_vec.y + 1).ToString()) + "";
-                shade_tm.text = multiplier_tm.text;
-                // The multiplier is shown alone for 1.5 seconds before the points are added under
-                // it.
-                yield return new WaitForSeconds(1.5f);
-                multiplier_tm.text = multiplier_tm.text + "\n" + points;
-                shade_tm.text = multiplier_tm.text;
-            } else {
-                GameObject points_ob = Instantiate(map_js.points, new Vector3(position.x + 0.5f,position.y + 0.5f,0), Quaternion.identity) as GameObject;
-                points_ob.GetComponent<TextMesh>().text = points.ToString();
-                points_ob.transform.GetChild(0).GetComponent<TextMesh>().text = points.ToString();
-            }
-            yield return new WaitForSeconds(2);
-        }
+        return new show_points_generator(points, position, multi, multi_vec, this).GetEnumerator();
     }
 }

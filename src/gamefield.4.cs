@@ -411,9 +411,9 @@ public partial class gamefield : MonoBehaviour
         {
             if (!this.map_js.IsChallengeLevel)
             {
-                // The timer is corrected only when the difference between elapsed time and
-                // time_left exceeds 150 seconds.
-                if (Mathf.Abs(Time.time - this.start_time - this.time_left) > 150)
+                // While the clock is within 150 seconds of running out, it is topped up so that
+                // 150 seconds are left.
+                if (Mathf.Abs(Time.time - this.start_time - this.time_left) <= 150)
                 {
                     StartCoroutine(this.addto_time(150 + (Time.time - this.start_time - this.time_left)));
 

@@ -6,10 +6,43 @@ using UnityEngine;
 
 public partial class gamefield : MonoBehaviour
 {
+    [Serializable]
     internal sealed partial class l : GenericGenerator<WaitForSeconds>
     {
+        internal TextMesh ds;
+
+        internal bool dt;
+
+        internal gamefield du;
+
+        public l(TextMesh textmesh, bool infinite_show, gamefield self_)
+        {
+            ds = textmesh;
+            dt = infinite_show;
+            du = self_;
+        }
+
+        public override IEnumerator<WaitForSeconds> GetEnumerator()
+        {
+            return new m(ds, dt, du);
+        }
+
+        [Serializable]
         internal sealed partial class m : GenericGeneratorEnumerator<WaitForSeconds>, System.Collections.IEnumerator
         {
+            internal TextMesh ds;
+
+            internal bool dt;
+
+            internal gamefield du;
+
+            public m(TextMesh textmesh, bool infinite_show, gamefield self_)
+            {
+                ds = textmesh;
+                dt = infinite_show;
+                du = self_;
+            }
+
             public override bool MoveNext()
             {
                 // Resumable state machine. Each yield records the step to resume at, and state 1
@@ -865,7 +898,7 @@ public partial class gamefield : MonoBehaviour
     }
 
     [Serializable]
-    internal sealed partial class av : GenericGenerator<WaitForSeconds>
+    internal sealed partial class destroy_stone_generator : GenericGenerator<WaitForSeconds>
     {
         internal int gp;
 
@@ -878,7 +911,7 @@ public partial class gamefield : MonoBehaviour
         /// <summary>
         /// Keeps the tile coordinates and delay for the enumerator, which gets copies of them.
         /// </summary>
-        public av(int temp_x, int temp_y, float delay, gamefield self_)
+        public destroy_stone_generator(int temp_x, int temp_y, float delay, gamefield self_)
         {
             gp = temp_x;
             gq = temp_y;
@@ -888,11 +921,11 @@ public partial class gamefield : MonoBehaviour
 
         public override IEnumerator<WaitForSeconds> GetEnumerator()
         {
-            return new aw(gp, gq, gr, gs);
+            return new destroy_stone_enumerator(gp, gq, gr, gs);
         }
 
         [Serializable]
-        internal sealed partial class aw : GenericGeneratorEnumerator<WaitForSeconds>, System.Collections.IEnumerator
+        internal sealed partial class destroy_stone_enumerator : GenericGeneratorEnumerator<WaitForSeconds>, System.Collections.IEnumerator
         {
             internal int gt;
 
@@ -902,7 +935,7 @@ public partial class gamefield : MonoBehaviour
 
             internal gamefield gw;
 
-            public aw(int temp_x, int temp_y, float delay, gamefield self_)
+            public destroy_stone_enumerator(int temp_x, int temp_y, float delay, gamefield self_)
             {
                 gt = temp_x;
                 gu = temp_y;

@@ -7,9 +7,9 @@ using UnityEngine;
 
 public partial class gamefield : MonoBehaviour
 {
-	internal sealed partial class bt : GenericGenerator<WaitForSeconds>
+	internal sealed partial class open_end_to_reset_challenge_generator : GenericGenerator<WaitForSeconds>
 	{
-		internal sealed partial class bu : GenericGeneratorEnumerator<WaitForSeconds>, IEnumerator
+		internal sealed partial class open_end_to_reset_challenge_enumerator : GenericGeneratorEnumerator<WaitForSeconds>, IEnumerator
 		{
 			/// <summary>
 			/// Runs the level-won sequence as a resumable coroutine. State 1 is finished, state 2
@@ -24,22 +24,22 @@ public partial class gamefield : MonoBehaviour
 				case 2:
 					// Reached only after the transition animation has played, so the weapon screen
 					// opens behind the finished effect.
-					this.jm.choose_weapon_js.open_weaponscreen();
-					this.jm.map_js.IsChallengeLevel = false;
-					this.jm.map_js.IsBootyRoom = true;
+					this.self_.choose_weapon_js.open_weaponscreen();
+					this.self_.map_js.IsChallengeLevel = false;
+					this.self_.map_js.IsBootyRoom = true;
 					break;
 				default:
-					this.jm.LevelCompleted();
+					this.self_.LevelCompleted();
 					// The level closes directly if its challenge was already done or more than
 					// five weapons are counted. Otherwise the weapon screen is shown first.
-					if (this.jm.challenges_completed[gamefield.current_level] != 0 || this.jm.count_weapons() > 5)
+					if (this.self_.challenges_completed[gamefield.current_level] != 0 || this.self_.count_weapons() > 5)
 					{
-						this.jm.LevelCompletedEnd();
+						this.self_.LevelCompletedEnd();
 					}
 					else
 					{
-						this.jm.trans_effect_renderer.enabled = true;
-						this.jm.trans_effect.animation.Play("full");
+						this.self_.trans_effect_renderer.enabled = true;
+						this.self_.trans_effect.animation.Play("full");
 						// Suspends here and resumes in state 2 one second later. Line 43 is
 						// skipped on this pass and runs on resume.
 						return this.Yield(2, new WaitForSeconds(1f));
@@ -48,7 +48,7 @@ public partial class gamefield : MonoBehaviour
 				}
 				// Marked after either branch, so the weapon screen is offered at most once per
 				// level.
-				this.jm.challenges_completed[gamefield.current_level] = 1;
+				this.self_.challenges_completed[gamefield.current_level] = 1;
 				this.YieldDefault(1);
 				return false;
 			}

@@ -29,6 +29,11 @@ public class map_screen : MonoBehaviour {
 
 	public int i_have_been_to_the_shop_at_least_once = 0;
 	
+	/// <summary>
+	/// The story levels: the first level of each of the first four worlds.
+	/// </summary>
+	public static int[] story_level_ids = {0, 8, 16, 24};
+	
 	private bool atReset;
 	private bool atShop;
 	private bool atWorldmap;
