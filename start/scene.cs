@@ -284,7 +284,7 @@ public static class scene
 		blast.fuse = effect("bomb_fuse", 0.5f);
 		blast.big_explosion = prefab("big_explosion", 0, 0, -2);
 		add<ParticleEmitter>(blast.big_explosion).maxEnergy = 0.5f;
-		add<destroy_particle_emitter>(blast.big_explosion).destroy_in = 0.5f;
+		add<destroy_particle_emitter>(blast.big_explosion).destroy_in = 1;
 		field.bomb_coin_fx = bomb;
 
 		GameObject[] points = prefabs("points", 10);
