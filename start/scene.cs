@@ -77,6 +77,17 @@ public static class scene
 		return (T)go.AddComponent(typeof(T));
 	}
 
+	/// <summary>Sets an Inspector field by name, for the numbered ones.</summary>
+	static void set(object target, string field, object value)
+	{
+		target.GetType().GetField(field).SetValue(target, value);
+	}
+
+	static T component<T>(string name) where T : Component
+	{
+		return add<T>(new GameObject(name));
+	}
+
 	static GameObject prefab(string name, float x, float y, float z)
 	{
 		var go = art(name, x, y, z, null);
@@ -104,14 +115,27 @@ public static class scene
 		return go;
 	}
 
+	/// <summary>A clickable item of the shop or the weapon choice, on an object named as it, with its buy button; the screen's field of that name holds it.</summary>
+	static T item<T>(MonoBehaviour screen, string name, string tag, float x, float y) where T : abstract_item
+	{
+		var go = art(name, x, y, -5, screen.gameObject);
+		go.tag = tag;
+		add<BoxCollider>(go);
+		var it = add<T>(go);
+		it.item_name = name;
+		it.buy_button = art(name + "_buy", x, y - 0.8f, -5.5f, go);
+		set(screen, name, it);
+		return it;
+	}
+
 	static TextMesh text(string name, float x, float y, float z, GameObject parent)
 	{
 		return add<TextMesh>(art(name, x, y, z, parent));
 	}
 
-	static Texture2D texture()
+	static Texture2D texture(string name)
 	{
-		return new Texture2D(1, 1);
+		return new Texture2D(1, 1) { name = name };
 	}
 
 	static AudioClip clip(string name, float length)
@@ -136,44 +160,22 @@ public static class scene
 	/// <summary>Builds the scene the player loads and returns its gamefield.</summary>
 	public static gamefield build()
 	{
-		var camera = new GameObject("camera");
-		camera.transform.position = new Vector3(3.5f, 3.5f, -10);
-		add<Camera>(camera);
-
-		var manager_obj = new GameObject("manager");
-		var manager_js = add<manager>(manager_obj);
-		manager_js.menu_button_sound = add<AudioSource>(manager_obj);
-
-		var field_obj = new GameObject("gamefield");
-		var field = add<gamefield>(field_obj);
-		manager_js.gamefield_js = field;
-
-		var map_obj = new GameObject("map");
-		var map = add<map_screen>(map_obj);
-		manager_js.map_js = map;
+		component<Camera>("camera").transform.position = new Vector3(3.5f, 3.5f, -10);
+		var manager_js = component<manager>("manager");
+		manager_js.menu_button_sound = add<AudioSource>(manager_js.gameObject);
+		var field = manager_js.gamefield_js = component<gamefield>("gamefield");
+		var map = manager_js.map_js = component<map_screen>("map");
 		map.gamefield_js = field;
-
-		var shop_obj = new GameObject("shop");
-		var shop_js = add<shop>(shop_obj);
-		manager_js.shop_js = shop_js;
+		var shop_js = manager_js.shop_js = component<shop>("shop");
 		shop_js.gamefield_js = field;
-
-		var choose_obj = new GameObject("weapon_choice");
-		var choose = add<choose_weapon>(choose_obj);
+		var choose = field.choose_weapon_js = component<choose_weapon>("weapon_choice");
 		choose.gamefield_js = field;
-		field.choose_weapon_js = choose;
-
-		var hint_obj = new GameObject("hint_system");
-		var hints = add<hint_system>(hint_obj);
+		var hints = field.hint_js = component<hint_system>("hint_system");
 		hints.gamefield_js = field;
 		hints.map_js = map;
-		field.hint_js = hints;
-
-		var music_obj = new GameObject("music_playlist");
-		var music = add<music_playlist>(music_obj);
-		add<AudioSource>(music_obj);
+		var music = field.music = component<music_playlist>("music_playlist");
+		add<AudioSource>(music.gameObject);
 		music.music_array = new[] { clip("track_1", 20), clip("track_2", 20), clip("track_3", 20) };
-		field.music = music;
 
 		build_stones(field);
 		build_field(field);
@@ -184,8 +186,8 @@ public static class scene
 		build_choice(choose);
 		build_hints(hints);
 		build_effects();
-		shop_obj.SetActiveRecursively(false);
-		choose_obj.SetActiveRecursively(false);
+		shop_js.gameObject.SetActiveRecursively(false);
+		choose.gameObject.SetActiveRecursively(false);
 		return field;
 	}
 
@@ -264,17 +266,7 @@ public static class scene
 		field.first_coin = 4;
 		field.for_every_other = 2;
 		field.coinbag_effect_prefab = effect("coinbag_effect", 1).transform;
-		GameObject[] bonus = prefabs("coin_bonus", 10);
-		field.coin_bonus_1000 = bonus[0];
-		field.coin_bonus_2000 = bonus[1];
-		field.coin_bonus_3000 = bonus[2];
-		field.coin_bonus_4000 = bonus[3];
-		field.coin_bonus_5000 = bonus[4];
-		field.coin_bonus_6000 = bonus[5];
-		field.coin_bonus_7000 = bonus[6];
-		field.coin_bonus_8000 = bonus[7];
-		field.coin_bonus_9000 = bonus[8];
-		field.coin_bonus_10000 = bonus[9];
+		for (int i = 1; i <= 10; i++) set(field, "coin_bonus_" + i * 1000, prefab("coin_bonus_" + i, 0, 0, -1));
 
 		var bomb = prefab("bomb_explosion", 0, 0, -2);
 		add<ParticleEmitter>(bomb).maxEnergy = 0.5f;
@@ -287,27 +279,8 @@ public static class scene
 		add<destroy_particle_emitter>(blast.big_explosion).destroy_in = 1;
 		field.bomb_coin_fx = bomb;
 
-		GameObject[] points = prefabs("points", 10);
-		field.points_15 = points[0].transform;
-		field.points_30 = points[1].transform;
-		field.points_45 = points[2].transform;
-		field.points_60 = points[3].transform;
-		field.points_75 = points[4].transform;
-		field.points_90 = points[5].transform;
-		field.points_105 = points[6].transform;
-		field.points_120 = points[7].transform;
-		field.points_135 = points[8].transform;
-		field.points_150 = points[9].transform;
-		GameObject[] multi = prefabs("combo", 10);
-		field.multi_2 = multi[1].transform;
-		field.multi_3 = multi[2].transform;
-		field.multi_4 = multi[3].transform;
-		field.multi_5 = multi[4].transform;
-		field.multi_6 = multi[5].transform;
-		field.multi_7 = multi[6].transform;
-		field.multi_8 = multi[7].transform;
-		field.multi_9 = multi[8].transform;
-		field.multi_10 = multi[9].transform;
+		for (int i = 1; i <= 10; i++) set(field, "points_" + i * 15, prefab("points_" + i * 15, 0, 0, -1).transform);
+		for (int i = 2; i <= 10; i++) set(field, "multi_" + i, prefab("combo_" + i, 0, 0, -1).transform);
 		field.stone_score_prefab = prefab("stone_score", 0, 0, -1).transform;
 
 		field.fx_click_button = prefab("click", 0, 0, -9);
@@ -346,30 +319,18 @@ public static class scene
 		for (int i = 0; i < 50; i++) field.next_level_scores[i] = 300 + 100 * i;
 		field.background_plane = art("background", 3.5f, 3.5f, 5, null);
 		field.current_level_background = new Texture2D[50];
-		for (int i = 0; i < 50; i++) field.current_level_background[i] = texture();
+		for (int i = 0; i < 50; i++) field.current_level_background[i] = texture("background_" + i);
 		field.coin_bag = art("coin_bag", -2, 0.5f, 0, null);
 		field.coin_bag_tex = new Texture2D[101];
-		for (int i = 0; i <= 100; i++) field.coin_bag_tex[i] = texture();
+		for (int i = 0; i <= 100; i++) field.coin_bag_tex[i] = texture("coin_bag_" + i);
 		field.score_number_graphics = new Texture2D[10];
-		for (int i = 0; i < 10; i++) field.score_number_graphics[i] = texture();
-		var digits = new GameObject[12][];
-		for (int slot = 0; slot < 12; slot++)
+		for (int i = 0; i < 10; i++) field.score_number_graphics[i] = texture("digit_" + i);
+		for (int slot = 1; slot <= 12; slot++)
 		{
-			digits[slot] = new GameObject[10];
-			for (int d = 0; d < 10; d++) digits[slot][d] = art("score_" + (slot + 1) + "_" + d, 7 - slot * 0.5f, -1.6f, 0, null);
+			var digits = new GameObject[10];
+			for (int d = 0; d < 10; d++) digits[d] = art("score_" + slot + "_" + d, 7.5f - slot * 0.5f, -1.6f, 0, null);
+			set(field, "score_number" + slot, digits);
 		}
-		field.score_number1 = digits[0];
-		field.score_number2 = digits[1];
-		field.score_number3 = digits[2];
-		field.score_number4 = digits[3];
-		field.score_number5 = digits[4];
-		field.score_number6 = digits[5];
-		field.score_number7 = digits[6];
-		field.score_number8 = digits[7];
-		field.score_number9 = digits[8];
-		field.score_number10 = digits[9];
-		field.score_number11 = digits[10];
-		field.score_number12 = digits[11];
 	}
 
 	static void build_menu(gamefield field)
@@ -378,18 +339,12 @@ public static class scene
 		field.telescope_renderer = field.telescope.renderer;
 		field.telescope_renderer.enabled = false;
 		field.telescope_2d = art("telescope_2d", 9.5f, 7.5f, 0, null);
-		field.telescope_tex_go_coins = texture();
-		field.telescope_tex_go_coins.name = "game over: coins";
-		field.telescope_tex_go_time = texture();
-		field.telescope_tex_go_time.name = "game over: time";
-		field.telescope_tex_paused = texture();
-		field.telescope_tex_paused.name = "paused";
-		field.telescope_tex_quit = texture();
-		field.telescope_tex_quit.name = "quit?";
-		field.telescope_tex_restart = texture();
-		field.telescope_tex_restart.name = "restart?";
-		field.telescope_tex_tryagain = texture();
-		field.telescope_tex_tryagain.name = "try again?";
+		field.telescope_tex_go_coins = texture("game over: coins");
+		field.telescope_tex_go_time = texture("game over: time");
+		field.telescope_tex_paused = texture("paused");
+		field.telescope_tex_quit = texture("quit?");
+		field.telescope_tex_restart = texture("restart?");
+		field.telescope_tex_tryagain = texture("try again?");
 		field.shutter = art("shutter", 3.5f, 3.5f, -5, null);
 		field.shutter_tex = art("shutter_tex", 3.5f, 3.5f, -5.1f, field.shutter);
 		field.shutter.SetActiveRecursively(false);
@@ -501,29 +456,17 @@ public static class scene
 		shop_js.cash_prefab = effect("cash", 1).transform;
 		string[] names = { "slice", "meteor", "swap", "supernova", "freeze", "multi", "multi_upgrade" };
 		int[] costs = { 20, 20, 25, 25, 15, 10, 30 };
-		var items = new shop_item[names.Length];
 		for (int i = 0; i < names.Length; i++)
 		{
 			float x = 1 + 2 * (i % 4), y = i < 4 ? 6 : 4;
-			var go = art(names[i], x, y, -5, root);
-			go.tag = "shopitem";
-			add<BoxCollider>(go);
-			items[i] = add<shop_item>(go);
-			items[i].item_name = i == 6 ? "multi" : names[i];
-			items[i].cost = costs[i];
-			items[i].fill = i < 6;
-			items[i].upgrade = i == 6;
-			items[i].buy_button = art(names[i] + "_buy", x, y - 0.8f, -5.5f, go);
-			items[i].graphics = i < 5 ? new GameObject[0] : row_of(names[i] + "_level", 9, x, y + 0.5f, -5.2f, 0, go);
-			items[i].description = i < 5 ? weapon_texts[i] + " Refill it for " + costs[i] + " coins." : i == 5 ? "Refill the multiplier at level" : "Upgrade the multiplier for " + costs[i] + " coins.";
+			var it = item<shop_item>(shop_js, names[i], "shopitem", x, y);
+			it.item_name = i == 6 ? "multi" : names[i];
+			it.cost = costs[i];
+			it.fill = i < 6;
+			it.upgrade = i == 6;
+			it.graphics = i < 5 ? new GameObject[0] : row_of(names[i] + "_level", 9, x, y + 0.5f, -5.2f, 0, it.gameObject);
+			it.description = i < 5 ? weapon_texts[i] + " Refill it for " + costs[i] + " coins." : i == 5 ? "Refill the multiplier at level" : "Upgrade the multiplier for " + costs[i] + " coins.";
 		}
-		shop_js.slice = items[0];
-		shop_js.meteor = items[1];
-		shop_js.swap = items[2];
-		shop_js.supernova = items[3];
-		shop_js.freeze = items[4];
-		shop_js.multi = items[5];
-		shop_js.multi_upgrade = items[6];
 		var exit = art("shop_exit", 7, 0.5f, -5, root);
 		exit.tag = "shopexit";
 		add<BoxCollider>(exit);
@@ -535,24 +478,8 @@ public static class scene
 		choose.speech_bubble = art("choice_bubble", 3.5f, 1.5f, -5, root);
 		choose.bubble_text = text("choice_bubble_text", 3.5f, 1.5f, -5.1f, choose.speech_bubble);
 		choose.fx_picked_weapon = effect("fx_picked_weapon", 1);
-		var items = new weapon_item[6];
 		for (int i = 0; i < 6; i++)
-		{
-			float x = 1 + 2 * (i % 3), y = i < 3 ? 6 : 4;
-			var go = art(weapon_names[i], x, y, -5, root);
-			go.tag = "choose";
-			add<BoxCollider>(go);
-			items[i] = add<weapon_item>(go);
-			items[i].item_name = weapon_names[i];
-			items[i].text = weapon_texts[i] + " Click it again to take it.";
-			items[i].buy_button = art(weapon_names[i] + "_take", x, y - 0.8f, -5.5f, go);
-		}
-		choose.slice = items[0];
-		choose.meteor = items[1];
-		choose.swap = items[2];
-		choose.supernova = items[3];
-		choose.freeze = items[4];
-		choose.multi = items[5];
+			item<weapon_item>(choose, weapon_names[i], "choose", 1 + 2 * (i % 3), i < 3 ? 6 : 4).text = weapon_texts[i] + " Click it again to take it.";
 	}
 
 	static void build_hints(hint_system hints)

@@ -57,7 +57,6 @@ namespace UnityEngine
 		public bool IsPlaying(string name) { return isPlaying && playing == name; }
 
 		public bool Play() { return Play(""); }
-		public bool Play(PlayMode mode) { return Play(""); }
 		public bool Play(string animation, PlayMode mode) { return Play(animation); }
 
 		public bool Play(string animation)

@@ -250,8 +250,6 @@ namespace UnityEngine
 	/// <summary>An orthographic camera looking along +z: a screen point is a world x, y.</summary>
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
-
 		public static Camera main
 		{
 			get

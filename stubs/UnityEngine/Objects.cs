@@ -113,8 +113,6 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public bool active = true;
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -146,8 +144,6 @@ namespace UnityEngine
 		public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
 
 		public Component AddComponent(Type type) { return attach(type, true); }
-
-		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
 		internal Component attach(Type type, bool wake)
 		{
@@ -216,7 +212,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 	}
