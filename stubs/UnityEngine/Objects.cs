@@ -86,7 +86,7 @@ namespace UnityEngine
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					bool engine_type = t.Assembly == typeof(Object).Assembly;
-					if (f.IsNotSerialized || !(f.IsPublic || engine_type)) continue;
+					if (f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || engine_type)) continue;
 					f.SetValue(to, copy_value(f.GetValue(from), map));
 				}
 			}
