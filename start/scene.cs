@@ -143,10 +143,10 @@ public static class scene
 		return new AudioClip { name = name, length = length };
 	}
 
-	static GameObject[] row_of(string name, int count, float x, float y, float z, float step, GameObject parent)
+	static GameObject[] row_of(string name, int count, float x, float y, float z, GameObject parent)
 	{
 		var list = new GameObject[count];
-		for (int i = 0; i < count; i++) list[i] = art(name + "_" + (i + 1), x + i * step, y, z, parent);
+		for (int i = 0; i < count; i++) list[i] = art(name + "_" + (i + 1), x, y, z, parent);
 		return list;
 	}
 
@@ -181,7 +181,7 @@ public static class scene
 		build_field(field);
 		build_menu(field);
 		build_weapons(field);
-		build_map(map, field);
+		build_map(map);
 		build_shop(shop_js);
 		build_choice(choose);
 		build_hints(hints);
@@ -382,7 +382,7 @@ public static class scene
 			field.shadows[i] = art("shadow_" + weapon_names[i], -2, y, -0.2f, null);
 			field.readys[i] = art("ready_" + weapon_names[i], -2, y, -0.3f, null);
 		}
-		field.weapon_array[4].graphic = row_of("freeze_level", 5, -2, 3, -0.1f, 0, null);
+		field.weapon_array[4].graphic = row_of("freeze_level", 5, -2, 3, -0.1f, null);
 		// The multiplier's button is its level graphic: do_weapons leaves its object alone.
 		field.weapon_array[5].graphic = new GameObject[9];
 		for (int i = 0; i < 9; i++) field.weapon_array[5].graphic[i] = button("weapon_multi_" + (i + 1), "weapon", "weapon", 5, -2, 2, -0.1f, null);
@@ -397,9 +397,10 @@ public static class scene
 	/// <summary>
 	/// worlds[0] is the world map with a button a world; worlds 1-7 hold 8 level buttons each and
 	/// worlds 1-6 three challenge buttons each, then a checkmark a button, a world-map button, a shop
-	/// pin with its shop button and a reset button.
+	/// pin with its shop button and a reset button. Level 50 (index 49) is the credits level, which
+	/// is never completed, so world 7's buttons 51-56 never unlock.
 	/// </summary>
-	static void build_map(map_screen map, gamefield field)
+	static void build_map(map_screen map)
 	{
 		var root = map.gameObject;
 		map.toggle_container = art("toggle_container", 0, 0, 0, null);
@@ -464,7 +465,7 @@ public static class scene
 			it.cost = costs[i];
 			it.fill = i < 6;
 			it.upgrade = i == 6;
-			it.graphics = i < 5 ? new GameObject[0] : row_of(names[i] + "_level", 9, x, y + 0.5f, -5.2f, 0, it.gameObject);
+			it.graphics = i < 5 ? new GameObject[0] : row_of(names[i] + "_level", 9, x, y + 0.5f, -5.2f, it.gameObject);
 			it.description = i < 5 ? weapon_texts[i] + " Refill it for " + costs[i] + " coins." : i == 5 ? "Refill the multiplier at level" : "Upgrade the multiplier for " + costs[i] + " coins.";
 		}
 		var exit = art("shop_exit", 7, 0.5f, -5, root);
