@@ -114,28 +114,37 @@ public static class play
 		return f.gamefield_array[x, y].name;
 	}
 
+	static string[,] grid(gamefield f)
+	{
+		var n = new string[8, 8];
+		for (int i = 0; i < 8; i++) for (int j = 0; j < 8; j++) n[i, j] = at(f, i, j);
+		return n;
+	}
+
 	/// <summary>Two neighbouring cells whose swap makes a line of three, as "x1 y1", "x2 y2".</summary>
 	public static string[] matching_swap(gamefield f)
 	{
+		var n = grid(f);
 		for (int x = 0; x < 8; x++)
 			for (int y = 0; y < 8; y++)
 				for (int d = 0; d < 2; d++)
 				{
 					int x2 = x + (d == 0 ? 1 : 0), y2 = y + d;
-					if (x2 > 7 || y2 > 7 || at(f, x, y) == at(f, x2, y2)) continue;
-					var names = new string[8, 8];
-					for (int i = 0; i < 8; i++) for (int j = 0; j < 8; j++) names[i, j] = at(f, i, j);
-					names[x, y] = at(f, x2, y2);
-					names[x2, y2] = at(f, x, y);
-					if (line_at(names, x, y) || line_at(names, x2, y2)) return new[] { x + " " + y, x2 + " " + y2 };
+					if (x2 > 7 || y2 > 7 || n[x, y] == n[x2, y2]) continue;
+					string a = n[x, y];
+					n[x, y] = n[x2, y2];
+					n[x2, y2] = a;
+					bool line = line_at(n, x, y) || line_at(n, x2, y2);
+					n[x2, y2] = n[x, y];
+					n[x, y] = a;
+					if (line) return new[] { x + " " + y, x2 + " " + y2 };
 				}
 		return null;
 	}
 
 	public static bool has_line(gamefield f)
 	{
-		var n = new string[8, 8];
-		for (int i = 0; i < 8; i++) for (int j = 0; j < 8; j++) n[i, j] = at(f, i, j);
+		var n = grid(f);
 		for (int i = 0; i < 8; i++) for (int j = 0; j < 8; j++) if (line_at(n, i, j)) return true;
 		return false;
 	}

@@ -21,6 +21,7 @@ namespace UnityEngine
 		internal static double now;
 		internal static int frame_count;
 		static GameObject mouse_over;
+		static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
 		/// <summary>Empties the scene and sets time back to 0.</summary>
 		public static void reset()
@@ -106,9 +107,13 @@ namespace UnityEngine
 		/// <summary>Calls a method by name (any visibility); a returned IEnumerator runs as a coroutine.</summary>
 		internal static void call(MonoBehaviour m, string method)
 		{
-			MethodInfo info = null;
-			for (Type t = m.GetType(); t != null && info == null; t = t.BaseType)
-				info = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+			MethodInfo info;
+			if (!methods.TryGetValue((m.GetType(), method), out info))
+			{
+				for (Type t = m.GetType(); t != null && info == null; t = t.BaseType)
+					info = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+				methods[(m.GetType(), method)] = info;
+			}
 			if (info == null) return;
 			try
 			{
