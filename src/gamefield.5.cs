@@ -51,14 +51,14 @@ public partial class gamefield : UnityEngine.MonoBehaviour
 				this.freeze_coin_time = (this.freeze_coin_time - 1);
 			}
 			
-			// The elapsed-minus-bonus value is negative while time remains, so floor+1 then
-			// negation yields whole minutes left; e.g. 30 s into a 150 s budget gives
-			// floor(-120/60)+1 = -1, times -1 = 1, with the 60 seconds carried in seconds_left.
-			this.minutes_left = global::System.Convert.ToInt32(((UnityEngine.Mathf.Floor(((UnityEngine.Time.time - this.start_time) - this.time_left) / 60) + 1) * (- 1)));
-			this.minutes_left = global::System.Convert.ToInt32(((UnityEngine.Mathf.Floor(((UnityEngine.Time.time - this.start_time) - this.time_left) / 60) + 1) * (- 1)));
-			// Remainder of the elapsed-minus-bonus value, made positive; e.g. -125 % 60 = -5,
+			// The elapsed-minus-bonus value is negative while time remains; rounded to whole seconds,
+			// its ceiling in minutes, negated, yields whole minutes left; e.g. 30 s into a 150 s budget
+			// gives ceil(-120/60) = -2, times -1 = 2.
+			this.minutes_left = global::System.Convert.ToInt32(((UnityEngine.Mathf.Ceil(UnityEngine.Mathf.Round((UnityEngine.Time.time - this.start_time) - this.time_left) / 60)) * (- 1)));
+			this.minutes_left = global::System.Convert.ToInt32(((UnityEngine.Mathf.Ceil(UnityEngine.Mathf.Round((UnityEngine.Time.time - this.start_time) - this.time_left) / 60)) * (- 1)));
+			// Remainder of the same rounded value, made positive; e.g. -125 % 60 = -5,
 			// giving 5 seconds.
-			this.seconds_left = global::System.Convert.ToInt32(UnityEngine.Mathf.Abs(UnityEngine.Mathf.Round(((UnityEngine.Time.time - this.start_time) - this.time_left) % 60)));
+			this.seconds_left = global::System.Convert.ToInt32(UnityEngine.Mathf.Abs(UnityEngine.Mathf.Round((UnityEngine.Time.time - this.start_time) - this.time_left) % 60));
 			UnityEngine.TextMesh textmesh = null;
 			// Hands and readout stop updating once the rounded remaining time is below zero,
 			// unless time is frozen.

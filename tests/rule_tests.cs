@@ -65,13 +65,16 @@ public class rule_tests
 	}
 
 	[Fact]
-	public void the_clock_stands_while_paused_or_frozen_and_turns_red_near_the_end()
+	public void the_clock_stands_while_paused_or_frozen_reads_whole_minutes_and_turns_red_near_the_end()
 	{
 		var f = play.board();
 		f.next_lvl_score = 100000;
 		float left = play.remaining(f);
 		play.cmd("key menu", "wait 3");
 		Assert.Equal(left, play.remaining(f), 1);
+		f.time_left -= play.remaining(f) - 119.6f;
+		play.cmd("wait 1.1");
+		Assert.Equal("02 00", f.clock_digital.GetComponent<TextMesh>().text);
 		play.cmd("key menu", "wait 1");
 		play.set(f, "freeze_coin_time", 3f);
 		left = play.remaining(f);
