@@ -104,7 +104,7 @@ public static class host
 		return t;
 	}
 
-	/// <summary>What the player sees: board, level, score, coins, clock, open screens, texts and buttons.</summary>
+	/// <summary>What the player sees: board, level, score, coins, clock, open screens, texts, marks and buttons.</summary>
 	public static string show()
 	{
 		gamefield f = gamefield.instance;
@@ -126,21 +126,25 @@ public static class host
 		for (int y = 7; y >= 0; y--)
 		{
 			sb.Append("  " + y + " ");
-			for (int x = 0; x < 8; x++) sb.Append(cell(f.gamefield_array[x, y]).PadRight(5));
+			for (int x = 0; x < 8; x++) sb.Append(cell(f.gamefield_array[x, y]).PadRight(5) + " ");
 			sb.AppendLine();
 		}
-		sb.AppendLine("    0    1    2    3    4    5    6    7");
+		sb.AppendLine("    0     1     2     3     4     5     6     7");
 		var texts = new StringBuilder();
 		var buttons = new StringBuilder();
+		var marks = new StringBuilder();
 		foreach (var go in Engine.objects)
 		{
 			if (!go.active) continue;
 			var tm = go.GetComponent<TextMesh>();
 			if (tm && tm.text != "" && go != f.clock_digital && go != f.next_level_score) texts.Append("  " + go.name + ": " + tm.text + "\n");
-			if (go.GetComponent<Collider>() && go.tag != "tile")
+			if (go.renderer && go.renderer.enabled && (go.name.EndsWith("_checkmark") || go.name.EndsWith("_buy") || go.name.StartsWith("ready_") || go == f.music_button || go == f.sound_button || go == f.animation_button))
+				marks.Append(" " + go.name);
+			if (go.GetComponent<Collider>() && go.tag != "tile" && go != f.shutter)
 				buttons.Append(" " + go.name + " (" + go.transform.position.x.ToString(CultureInfo.InvariantCulture) + " " + go.transform.position.y.ToString(CultureInfo.InvariantCulture) + ")");
 		}
 		sb.Append(texts);
+		sb.AppendLine("marks:" + marks);
 		sb.AppendLine("buttons:" + buttons);
 		return sb.ToString();
 	}

@@ -345,8 +345,10 @@ public static class scene
 		field.telescope_tex_quit = texture("quit?");
 		field.telescope_tex_restart = texture("restart?");
 		field.telescope_tex_tryagain = texture("try again?");
-		field.shutter = art("shutter", 3.5f, 3.5f, -5, null);
-		field.shutter_tex = art("shutter_tex", 3.5f, 3.5f, -5.1f, field.shutter);
+		// The shutter covers the board and the map in front of the map's buttons, so it takes their clicks.
+		field.shutter = art("shutter", 3.5f, 3.5f, -5.8f, null);
+		add<BoxCollider>(field.shutter).size = new Vector3(8, 8, 1);
+		field.shutter_tex = art("shutter_tex", 3.5f, 3.5f, -5.9f, field.shutter);
 		field.shutter.SetActiveRecursively(false);
 
 		field.telescope_menu_button = button("menu", "menu_button", "menu", 0, 9.5f, 7.5f, 0, null);

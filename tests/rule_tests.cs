@@ -297,6 +297,15 @@ public class rule_tests
 	}
 
 	[Fact]
+	public void the_paused_shutter_takes_the_clicks_of_the_map_under_it()
+	{
+		var f = play.board();
+		play.win_level(f);
+		play.cmd("key menu", "wait 1", "press level_2", "wait 1", "press level_2", "wait 3");
+		Assert.True(f.on_map && f.paused);
+	}
+
+	[Fact]
 	public void the_shop_message_stays_until_the_shop_closes()
 	{
 		var f = play.board();
