@@ -64,9 +64,9 @@ public class game_stone
 	public virtual void move(int x,int y,System.Object move_time)
 		{
 		last_move_time = Time.time;
-		// Offsets reset only when the stored time differs and over a second has passed; since
-		// last_move_time was just set to Time.time, the difference is 0 and this never resets.
-		if(temp_move_time != last_move_time && !(Time.time - last_move_time <= 1))
+		// Offsets reset only when the stored time differs and over a second has passed since the
+		// previous move.
+		if(temp_move_time != last_move_time && !(Time.time - temp_move_time <= 1))
 			{
 			offset_x = 0;
 			offset_y = 0;
@@ -91,10 +91,9 @@ public class game_stone
 			}
 		if(@object)
 			{
-			// offset_x is assigned but offset_y accumulates; both use the absolute world
-			// coordinate.
+			// Both offsets are assigned from the absolute world coordinate.
 			offset_x = Mathf.Abs(@object.transform.position.x) - x;
-			offset_y += Mathf.Abs(@object.transform.position.y) - y;
+			offset_y = Mathf.Abs(@object.transform.position.y) - y;
 			pos_x = x;
 			pos_y = y;
 			}

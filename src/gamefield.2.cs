@@ -277,9 +277,8 @@ public partial class gamefield : MonoBehaviour
         telescope_menu_button.SetActiveRecursively(false);
         resume_button.SetActiveRecursively(true);
         quit_button.SetActiveRecursively(true);
-        // Return-to-map is switched on without a condition here, so the on_map check below only
-        // ever sets it to true again.
-        return_to_map_button.SetActiveRecursively(true);
+        // Return-to-map is switched off here and on again below only off the map.
+        return_to_map_button.SetActiveRecursively(false);
         activate_web_buttons(true);
         if (!on_map)
         {
@@ -506,9 +505,8 @@ public partial class gamefield : MonoBehaviour
     {
         PlayerPrefs.SetInt("max level", max_level);
         PlayerPrefs.SetInt("last score", current_score);
-        // "highscore" gets the current score every time, even when it is lower than the stored
-        // one.
-        PlayerPrefs.SetInt("highscore", current_score);
+        // "highscore" keeps the best of the current and the stored score.
+        PlayerPrefs.SetInt("highscore", Mathf.Max(current_score, PlayerPrefs.GetInt("highscore")));
         PlayerPrefs.SetInt("got slice", weapon_array[0].unlocked);
         PlayerPrefs.SetInt("got slice ready", weapon_array[0].is_ready);
         // current_points is cast to int, so any fraction is dropped on save.
@@ -640,7 +638,8 @@ public partial class gamefield : MonoBehaviour
     
     private void close_tutorial()
     {
-        paused = false;
+        // An open or opening pause menu keeps the game paused.
+        paused = menu_open || menu_opening;
     }
     
     /// <summary>

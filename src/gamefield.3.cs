@@ -149,6 +149,8 @@ public partial class gamefield : MonoBehaviour {
         // final cell.
         check_stones_in_place();
         while (!all_stones_in_place) yield return null;
+        // Another request for this cell may have removed the stone during the wait.
+        if (((game_stone)gamefield_array.GetValue(temp_x, temp_y)).deleted) yield break;
         if (((game_stone)gamefield_array.GetValue(temp_x, temp_y)).points > 0) {
             StartCoroutine(show_points((int) (((game_stone) gamefield_array.GetValue(temp_x, temp_y)).points), new Vector3(temp_x, temp_y, 0), ((game_stone)gamefield_array.GetValue(temp_x, temp_y)).multiplier, ((game_stone)gamefield_array.GetValue(temp_x, temp_y)).multiplier_vec));
         }

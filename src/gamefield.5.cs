@@ -22,9 +22,10 @@ public partial class gamefield : UnityEngine.MonoBehaviour
 		if (!((UnityEngine.Time.time < (this.temp_time + 1)) && (!this.freeze_time)))
 		{
 			this.temp_time = UnityEngine.Time.time;
-			// The freeze graphic is only started when its zoom animation is not already playing,
-			// so the once-a-second pass does not restart it or spawn a second freeze effect.
-			if ((((0 < this.freeze_coin_time) && (!this.freezer_graphic.animation.IsPlaying("zoom_in"))) && (!map_js.IsChallengeLevel)))
+			// The freeze graphic is only started when it is not already shown and its zoom animation
+			// is not playing, so the once-a-second pass does not restart it or spawn a second freeze
+			// effect.
+			if ((((0 < this.freeze_coin_time) && (!this.freezer_graphic.animation.IsPlaying("zoom_in"))) && (!map_js.IsChallengeLevel)) && !this.freezer_graphic.active)
 			{
 				this.freezer_graphic.active = true;
 				this.freezer_graphic.animation.Play("zoom_in", UnityEngine.PlayMode.StopAll);
@@ -691,7 +692,7 @@ public partial class gamefield : UnityEngine.MonoBehaviour
 			new UnityEngine.Vector3(x + 0.5f, y + 0.5f, this.color_swap_prefab.position.z), 
 			UnityEngine.Quaternion.identity);
 		yield return new UnityEngine.WaitForSeconds(3);
-		UnityEngine.Object.Destroy(effect);
+		UnityEngine.Object.Destroy(effect.gameObject);
 	}
 
 	/// <summary>

@@ -102,7 +102,7 @@ public partial class gamefield : MonoBehaviour
                 {
                     return false;
                 }
-                return Yield(4, new WaitForSeconds(du.MessageShowTime(du.challenge_text)));
+                return Yield(4, new WaitForSeconds(du.MessageShowTime(ds)));
             }
         }
     }
@@ -575,7 +575,7 @@ public partial class gamefield : MonoBehaviour
                         self_.telescope_menu_button.SetActiveRecursively(false);
                         self_.resume_button.SetActiveRecursively(true);
                         self_.quit_button.SetActiveRecursively(true);
-                        self_.return_to_map_button.SetActiveRecursively(true);
+                        self_.return_to_map_button.SetActiveRecursively(false);
                         self_.activate_web_buttons(true);
                         if (!self_.on_map)
                         {

@@ -67,6 +67,11 @@ public partial class gamefield : MonoBehaviour
                 {
                     return YieldDefault(2);
                 }
+                // Another request for this cell may have removed the stone during the wait.
+                if (gw.stone_at(gt, gu).deleted)
+                {
+                    return false;
+                }
                 if (gw.stone_at(gt, gu).points > 0)
                 {
                     // The checked cast makes a point value too large for int throw instead of

@@ -97,8 +97,8 @@ public partial class gamefield : MonoBehaviour {
 		textmesh.gameObject.active = true;
 		// Infinite prompts stay open until close_msg_prompt is called from outside.
 		if(infinite_show) yield break;
-		// The display time always comes from challenge_text, whatever textmesh was passed in.
-		yield return new WaitForSeconds(MessageShowTime(challenge_text));
+		// The display time comes from the length of the text shown.
+		yield return new WaitForSeconds(MessageShowTime(textmesh));
 		if(msg_prompt_open) StartCoroutine(close_msg_prompt());
 	}
 	private bool msg_prompt_open = false;
@@ -163,11 +163,11 @@ public partial class gamefield : MonoBehaviour {
 	/// </summary>
 	private void generate_gamefield(int x, int y, bool premade, int ch_level) {
 		GameObject explosion_sound = Instantiate(fx_level_start) as GameObject;
+		clear_gamefield();
 		field_x = x;
 		field_y = y;
 		if(current_level == 49)
 			premade = true;
-		clear_gamefield();
 		int j = 0;
 		int tile_id;
 		string[] tile_names = null;

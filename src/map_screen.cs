@@ -269,6 +269,7 @@ public class map_screen : MonoBehaviour {
 			delete_new_shop_highlight();
 			// Slot 13 is kept for the shop highlight, so fx_for_new_unlocked_level needs at least
 			// 14 entries and no world can show more than 13 levels without overlapping it.
+			if(worlds[worldNb].shop_button)
 			fx_for_new_unlocked_level[13] = Instantiate(fx_new_clickable_stuff_map, worlds[worldNb].shop_button.gameObject.transform.position + new Vector3(0,-0.35f,0),Quaternion.identity) as GameObject ;
 		}
 	}

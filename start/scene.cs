@@ -392,7 +392,7 @@ public static class scene
 		field.x_slice_obj = effect("x_slice", 1);
 		field.meteor_obj = effect("meteor", 1);
 		field.supernova_obj = effect("supernova", 1);
-		field.color_swap_prefab = effect("color_swap", 1).transform;
+		field.color_swap_prefab = effect("color_swap", -1).transform;
 		field.color_swap_delay = 0.05f;
 	}
 

@@ -30,6 +30,14 @@ public class job_tests
 		Assert.All(f.weapon_array, w => Assert.Equal(f.current_score, w.current_points));
 		Assert.False(play.has_line(f));
 		Assert.True(Enumerable.Range(0, 64).All(i => !f.gamefield_array[i / 8, i % 8].deleted && f.gamefield_array[i / 8, i % 8].@object));
+		f.next_lvl_score = 100000;
+		int score = f.current_score;
+		f.gamefield_array[3, 3].points = 15;
+		f.gamefield_array[0, 7].@object.transform.position += new Vector3(0, 1, 0);
+		f.StartCoroutine((System.Collections.IEnumerator)play.call(f, "destroy_block", 3, 3, 0f));
+		f.StartCoroutine((System.Collections.IEnumerator)play.call(f, "destroy_block", 3, 3, 0f));
+		play.cmd("wait 1");
+		Assert.Equal(score + 15, f.current_score);
 	}
 
 	[Fact]
@@ -81,6 +89,9 @@ public class job_tests
 	public void the_map_flies_the_pin_to_a_level_and_a_second_click_starts_it()
 	{
 		var f = play.board();
+		f.weapon_array[0].unlocked = 1;
+		f.weapon_array[0].ready_points = 100000;
+		play.map.worlds[1].shop_button = null;
 		play.win_level(f);
 		play.cmd("press level_2", "wait 1");
 		Assert.Equal(Engine.find("level_2").transform.position, play.map.annha_pin.transform.position);
@@ -141,6 +152,13 @@ public class job_tests
 		Assert.Equal(2, play.get<int>(f, "current_weapon"));
 		play.cmd("press weapon_meteor");
 		Assert.Equal(0, play.get<int>(f, "current_weapon"));
+		play.cmd("wait 3");
+		play.ready(f, 2);
+		var s = play.matching_swap(f);
+		play.cmd("press weapon_swap", "click " + s[0], "click " + s[1], "wait 1");
+		Assert.NotNull(Engine.find("color_swap(Clone)"));
+		play.cmd("wait 3");
+		Assert.Null(Engine.find("color_swap(Clone)"));
 	}
 
 	[Fact]
@@ -168,8 +186,8 @@ public class job_tests
 	[Fact]
 	public void the_pause_menu_resumes_returns_to_the_map_and_quits()
 	{
-		var f = play.board();
-		play.cmd("press menu", "wait 1");
+		var f = play.start();
+		play.cmd("press menu", "wait 2");
 		Assert.True(f.menu_open && f.paused);
 		Assert.Equal(f.telescope_tex_paused, f.shutter_tex.renderer.material.mainTexture);
 		play.cmd("press resume", "wait 1");
