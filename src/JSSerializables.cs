@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// Generated class: level
-
 [System.Serializable]
 public class level
 {
@@ -16,8 +14,6 @@ public class level
 	public bool is_challenge_lvl;
 	public GameObject checkmark;
 }
-
-// Generated class: world
 
 [System.Serializable]
 public class world

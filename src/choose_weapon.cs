@@ -43,7 +43,7 @@ public class choose_weapon
 
 		if(selected_weapon == weapon)
 			{
-			da();
+			pick_weapon();
 			}
 		else
 			{
@@ -116,7 +116,7 @@ public class choose_weapon
 		gamefield_js.StartCoroutine(gamefield_js.open_the_map(0));
 		}
 
-	private void da()
+	private void pick_weapon()
 		{
 		selected_weapon.make_weapon_ready();
 		hint_system.new_weapon(selected_weapon.id);

@@ -7,40 +7,40 @@ using UnityEngine;
 public partial class gamefield : MonoBehaviour
 {
     [Serializable]
-    internal sealed partial class l : GenericGenerator<WaitForSeconds>
+    internal sealed partial class show_msg_generator : GenericGenerator<WaitForSeconds>
     {
-        internal TextMesh ds;
+        internal TextMesh textmesh;
 
-        internal bool dt;
+        internal bool infinite_show;
 
-        internal gamefield du;
+        internal gamefield self_;
 
-        public l(TextMesh textmesh, bool infinite_show, gamefield self_)
+        public show_msg_generator(TextMesh textmesh, bool infinite_show, gamefield self_)
         {
-            ds = textmesh;
-            dt = infinite_show;
-            du = self_;
+            this.textmesh = textmesh;
+            this.infinite_show = infinite_show;
+            this.self_ = self_;
         }
 
         public override IEnumerator<WaitForSeconds> GetEnumerator()
         {
-            return new m(ds, dt, du);
+            return new show_msg_enumerator(textmesh, infinite_show, self_);
         }
 
         [Serializable]
-        internal sealed partial class m : GenericGeneratorEnumerator<WaitForSeconds>, System.Collections.IEnumerator
+        internal sealed partial class show_msg_enumerator : GenericGeneratorEnumerator<WaitForSeconds>, System.Collections.IEnumerator
         {
-            internal TextMesh ds;
+            internal TextMesh textmesh;
 
-            internal bool dt;
+            internal bool infinite_show;
 
-            internal gamefield du;
+            internal gamefield self_;
 
-            public m(TextMesh textmesh, bool infinite_show, gamefield self_)
+            public show_msg_enumerator(TextMesh textmesh, bool infinite_show, gamefield self_)
             {
-                ds = textmesh;
-                dt = infinite_show;
-                du = self_;
+                this.textmesh = textmesh;
+                this.infinite_show = infinite_show;
+                this.self_ = self_;
             }
 
             public override bool MoveNext()
@@ -54,25 +54,25 @@ public partial class gamefield : MonoBehaviour
                     case 2:
                         // The prompt opens only if nothing else has shown it during the wait and
                         // no one has closed it.
-                        if (du.message_prompt.active || !du.msg_prompt_open)
+                        if (self_.message_prompt.active || !self_.msg_prompt_open)
                         {
                             return false;
                         }
-                        du.message_prompt.SetActiveRecursively(true);
-                        du.message_prompt.animation.Play("opening");
+                        self_.message_prompt.SetActiveRecursively(true);
+                        self_.message_prompt.animation.Play("opening");
                         // The text stays hidden while the opening animation plays and is shown
                         // only once it has finished.
-                        ds.gameObject.active = false;
-                        du.current_textmesh = ds;
+                        textmesh.gameObject.active = false;
+                        self_.current_textmesh = textmesh;
                         break;
                     case 3:
                         break;
                     case 4:
                         // The prompt is closed after the display time only if it is still open.
                         // This avoids a second close.
-                        if (du.msg_prompt_open)
+                        if (self_.msg_prompt_open)
                         {
-                            du.StartCoroutine_Auto(du.close_msg_prompt());
+                            self_.StartCoroutine_Auto(self_.close_msg_prompt());
                         }
                         YieldDefault(1);
                         return false;
@@ -80,41 +80,41 @@ public partial class gamefield : MonoBehaviour
                         // A prompt already on screen is left alone. msg_prompt_open is set before
                         // the one-second wait, so a close request during that wait stops the
                         // opening.
-                        if (du.message_prompt.active)
+                        if (self_.message_prompt.active)
                         {
                             return false;
                         }
-                        du.msg_prompt_open = true;
+                        self_.msg_prompt_open = true;
                         return Yield(2, new WaitForSeconds(1f));
                 }
-                if (du.message_prompt.animation.isPlaying)
+                if (self_.message_prompt.animation.isPlaying)
                 {
                     return YieldDefault(3);
                 }
                 // Checked again after the animation, because the prompt may have been closed while
                 // it played.
-                if (!du.msg_prompt_open)
+                if (!self_.msg_prompt_open)
                 {
                     return false;
                 }
-                ds.gameObject.active = true;
-                if (dt)
+                textmesh.gameObject.active = true;
+                if (infinite_show)
                 {
                     return false;
                 }
-                return Yield(4, new WaitForSeconds(du.MessageShowTime(ds)));
+                return Yield(4, new WaitForSeconds(self_.MessageShowTime(textmesh)));
             }
         }
     }
 
     [Serializable]
-    internal sealed class r : GenericGenerator<object>
+    internal sealed class create_coins_generator : GenericGenerator<object>
     {
         internal int tiles_busted;
 
         internal gamefield self_;
 
-        public r(int tiles_busted, gamefield self_)
+        public create_coins_generator(int tiles_busted, gamefield self_)
         {
             this.tiles_busted = tiles_busted;
             this.self_ = self_;
@@ -303,13 +303,13 @@ public partial class gamefield : MonoBehaviour
     }
 
     [Serializable]
-    internal sealed class t : GenericGenerator<WaitForSeconds>
+    internal sealed class gameover_generator : GenericGenerator<WaitForSeconds>
     {
         internal string type;
 
         internal gamefield self_;
 
-        public t(string type, gamefield self_)
+        public gameover_generator(string type, gamefield self_)
         {
             this.type = type;
             this.self_ = self_;
@@ -513,11 +513,11 @@ public partial class gamefield : MonoBehaviour
     }
 
     [Serializable]
-    internal sealed class aa : GenericGenerator<object>
+    internal sealed class open_menu_generator : GenericGenerator<object>
     {
         internal gamefield self_;
 
-        public aa(gamefield self_)
+        public open_menu_generator(gamefield self_)
         {
             this.self_ = self_;
         }
@@ -610,11 +610,11 @@ public partial class gamefield : MonoBehaviour
     }
 
     [Serializable]
-    internal sealed class ae : GenericGenerator<object>
+    internal sealed class open_reset_generator : GenericGenerator<object>
     {
         internal gamefield self_;
 
-        public ae(gamefield self_)
+        public open_reset_generator(gamefield self_)
         {
             this.self_ = self_;
         }
@@ -691,11 +691,11 @@ public partial class gamefield : MonoBehaviour
     }
 
     [Serializable]
-    internal sealed class ak : GenericGenerator<object>
+    internal sealed class reset_game_generator : GenericGenerator<object>
     {
         internal gamefield self_;
 
-        public ak(gamefield self_)
+        public reset_game_generator(gamefield self_)
         {
             this.self_ = self_;
         }
@@ -763,11 +763,11 @@ public partial class gamefield : MonoBehaviour
     }
 
     [Serializable]
-    internal sealed class am : GenericGenerator<WaitForSeconds>
+    internal sealed class delete_save_game_generator : GenericGenerator<WaitForSeconds>
     {
         internal gamefield self_;
 
-        public am(gamefield self_)
+        public delete_save_game_generator(gamefield self_)
         {
             this.self_ = self_;
         }
@@ -811,7 +811,7 @@ public partial class gamefield : MonoBehaviour
     }
 
     [Serializable]
-    internal sealed class at : GenericGenerator<object>
+    internal sealed class create_bomb_coin_generator : GenericGenerator<object>
     {
         internal int x;
 
@@ -821,7 +821,7 @@ public partial class gamefield : MonoBehaviour
 
         internal gamefield self_;
 
-        public at(int x, int y, bool delay, gamefield self_)
+        public create_bomb_coin_generator(int x, int y, bool delay, gamefield self_)
         {
             this.x = x;
             this.y = y;
@@ -900,47 +900,47 @@ public partial class gamefield : MonoBehaviour
     [Serializable]
     internal sealed partial class destroy_stone_generator : GenericGenerator<WaitForSeconds>
     {
-        internal int gp;
+        internal int temp_x;
 
-        internal int gq;
+        internal int temp_y;
 
-        internal float gr;
+        internal float delay;
 
-        internal gamefield gs;
+        internal gamefield self_;
 
         /// <summary>
         /// Keeps the tile coordinates and delay for the enumerator, which gets copies of them.
         /// </summary>
         public destroy_stone_generator(int temp_x, int temp_y, float delay, gamefield self_)
         {
-            gp = temp_x;
-            gq = temp_y;
-            gr = delay;
-            gs = self_;
+            this.temp_x = temp_x;
+            this.temp_y = temp_y;
+            this.delay = delay;
+            this.self_ = self_;
         }
 
         public override IEnumerator<WaitForSeconds> GetEnumerator()
         {
-            return new destroy_stone_enumerator(gp, gq, gr, gs);
+            return new destroy_stone_enumerator(temp_x, temp_y, delay, self_);
         }
 
         [Serializable]
         internal sealed partial class destroy_stone_enumerator : GenericGeneratorEnumerator<WaitForSeconds>, System.Collections.IEnumerator
         {
-            internal int gt;
+            internal int temp_x;
 
-            internal int gu;
+            internal int temp_y;
 
-            internal float gv;
+            internal float delay;
 
-            internal gamefield gw;
+            internal gamefield self_;
 
             public destroy_stone_enumerator(int temp_x, int temp_y, float delay, gamefield self_)
             {
-                gt = temp_x;
-                gu = temp_y;
-                gv = delay;
-                gw = self_;
+                this.temp_x = temp_x;
+                this.temp_y = temp_y;
+                this.delay = delay;
+                this.self_ = self_;
             }
         }
     }

@@ -27,8 +27,8 @@ public partial class gamefield : MonoBehaviour
         {
             /// <summary>
             /// Coroutine state machine. State 0 is the first call, 2 resumes the wait for the board
-            /// to settle, 3 runs once after the final delay and ends, and 1 means finished. gt and
-            /// gu are the target cell, gv is the pause after the stone is removed.
+            /// to settle, 3 runs once after the final delay and ends, and 1 means finished. temp_x
+            /// and temp_y are the target cell, delay is the pause after the stone is removed.
             /// </summary>
             public override bool MoveNext()
             {
@@ -45,62 +45,62 @@ public partial class gamefield : MonoBehaviour
                         // A cell outside the board ends the coroutine at once. The check has to
                         // come before stone_at, or GetValue would be reading past the array
                         // bounds.
-                        if (gt < 0 || gt > gw.field_x - 1 || gu < 0 || gu > gw.field_y - 1)
+                        if (temp_x < 0 || temp_x > self_.field_x - 1 || temp_y < 0 || temp_y > self_.field_y - 1)
                         {
                             return false;
                         }
                         // A missing stone, or one already marked deleted, is skipped. This stops a
                         // second destroy request for the same cell from scoring twice or spawning
                         // a second coin.
-                        if (gw.stone_at(gt, gu) == null || gw.stone_at(gt, gu).deleted)
+                        if (self_.stone_at(temp_x, temp_y) == null || self_.stone_at(temp_x, temp_y).deleted)
                         {
                             return false;
                         }
                         // Refreshes all_stones_in_place once on entry. State 2 then keeps polling
                         // that flag and does not call this method again.
-                        gw.check_stones_in_place();
+                        self_.check_stones_in_place();
                         break;
                 }
                 // Waits one frame at a time until the stones stop moving. Removing a stone while
                 // it is still falling would show its points and coin at the wrong place.
-                if (!gw.all_stones_in_place)
+                if (!self_.all_stones_in_place)
                 {
                     return YieldDefault(2);
                 }
                 // Another request for this cell may have removed the stone during the wait.
-                if (gw.stone_at(gt, gu).deleted)
+                if (self_.stone_at(temp_x, temp_y).deleted)
                 {
                     return false;
                 }
-                if (gw.stone_at(gt, gu).points > 0)
+                if (self_.stone_at(temp_x, temp_y).points > 0)
                 {
                     // The checked cast makes a point value too large for int throw instead of
                     // wrapping around.
-                    int points = checked((int)gw.stone_at(gt, gu).points);
-                    Vector3 position = new Vector3(gt, gu, 0f);
-                    gw.StartCoroutine_Auto(gw.show_points(points, position, gw.stone_at(gt, gu).multiplier, gw.stone_at(gt, gu).multiplier_vec));
+                    int points = checked((int)self_.stone_at(temp_x, temp_y).points);
+                    Vector3 position = new Vector3(temp_x, temp_y, 0f);
+                    self_.StartCoroutine_Auto(self_.show_points(points, position, self_.stone_at(temp_x, temp_y).multiplier, self_.stone_at(temp_x, temp_y).multiplier_vec));
                 }
                 // Runs destroy_me before deleted is set, so the stone is still fully described
                 // while it removes itself. The cell is also dropped from the destroy mask so it
                 // will not be queued again.
-                gw.stone_at(gt, gu).destroy_me(gw.quick_kill);
-                gw.stone_at(gt, gu).deleted = true;
-                gw.gamefield_destroy_mask.SetValue(false, gt, gu);
+                self_.stone_at(temp_x, temp_y).destroy_me(self_.quick_kill);
+                self_.stone_at(temp_x, temp_y).deleted = true;
+                self_.gamefield_destroy_mask.SetValue(false, temp_x, temp_y);
                 // Unparents the coin before its stone's object goes away, so the coin survives to
                 // fly to the bag through move_coin.
-                if (gw.stone_at(gt, gu).got_coin && gw.stone_at(gt, gu).coin_object)
+                if (self_.stone_at(temp_x, temp_y).got_coin && self_.stone_at(temp_x, temp_y).coin_object)
                 {
-                    gw.stone_at(gt, gu).coin_object.parent = null;
-                    GameObject coin = gw.stone_at(gt, gu).coin_object.gameObject;
-                    gw.StartCoroutine_Auto(gw.move_coin(coin, gw.stone_at(gt, gu).got_value));
+                    self_.stone_at(temp_x, temp_y).coin_object.parent = null;
+                    GameObject coin = self_.stone_at(temp_x, temp_y).coin_object.gameObject;
+                    self_.StartCoroutine_Auto(self_.move_coin(coin, self_.stone_at(temp_x, temp_y).got_value));
                 }
                 // Every freeze coin destroyed adds another freeze_coin_add_time, so several of
                 // them stack up.
-                if (gw.stone_at(gt, gu).got_freeze_coin)
+                if (self_.stone_at(temp_x, temp_y).got_freeze_coin)
                 {
-                    gw.freeze_coin_time = gw.freeze_coin_time + gw.freeze_coin_add_time;
+                    self_.freeze_coin_time = self_.freeze_coin_time + self_.freeze_coin_add_time;
                 }
-                return Yield(3, new WaitForSeconds(gv));
+                return Yield(3, new WaitForSeconds(delay));
             }
         }
     }

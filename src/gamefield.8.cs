@@ -40,8 +40,8 @@ public partial class gamefield : MonoBehaviour
 					{
 						this.self_.trans_effect_renderer.enabled = true;
 						this.self_.trans_effect.animation.Play("full");
-						// Suspends here and resumes in state 2 one second later. Line 43 is
-						// skipped on this pass and runs on resume.
+						// Suspends here and resumes in state 2 one second later. The challenge is
+						// marked done on resume, not on this pass.
 						return this.Yield(2, new WaitForSeconds(1f));
 					}
 					break;
@@ -60,7 +60,7 @@ public partial class gamefield : MonoBehaviour
 	/// coins and lock.
 	/// </summary>
 	[Serializable]
-	internal sealed class ck : GenericGenerator<WaitForSeconds>
+	internal sealed class color_swap_generator : GenericGenerator<WaitForSeconds>
 	{
 		internal string from;
 
@@ -68,7 +68,7 @@ public partial class gamefield : MonoBehaviour
 
 		internal gamefield self_;
 
-		public ck(string from, string to, gamefield self_)
+		public color_swap_generator(string from, string to, gamefield self_)
 		{
 			this.from = from;
 			this.to = to;
@@ -77,11 +77,11 @@ public partial class gamefield : MonoBehaviour
 
 		public override IEnumerator<WaitForSeconds> GetEnumerator()
 		{
-			return new gamefield.ck.gravity_enumerator(this.from, this.to, this.self_);
+			return new gamefield.color_swap_generator.color_swap_enumerator(this.from, this.to, this.self_);
 		}
 
 		[Serializable]
-		internal sealed class gravity_enumerator : GenericGeneratorEnumerator<WaitForSeconds>, IEnumerator
+		internal sealed class color_swap_enumerator : GenericGeneratorEnumerator<WaitForSeconds>, IEnumerator
 		{
 			internal int x;
 
@@ -95,7 +95,7 @@ public partial class gamefield : MonoBehaviour
 
 			internal gamefield self_;
 
-			public gravity_enumerator(string from, string to, gamefield self_)
+			public color_swap_enumerator(string from, string to, gamefield self_)
 			{
 				this.from = from;
 				this.to = to;
