@@ -1,5 +1,5 @@
 // Stand-in for the Boo language runtime (Boo.Lang): the generator base classes that the
-// Boo-compiled coroutines in gamefield.6-8.cs derive from.
+// Boo-compiled coroutines in the gamefield.*_generators.cs files derive from.
 using System;
 using System.Collections;
 using System.Collections.Generic;
