@@ -1,24 +1,16 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Boo.Lang.Runtime;
 using UnityEngine;
 
 public partial class gamefield : MonoBehaviour
 {
     /// <summary>
-    /// Reads one cell of the untyped gamefield_array as a game_stone. Cells that hold some other
-    /// type go through Boo's RuntimeServices.Coerce, so the call sites can stay typed; a null cell
-    /// passes the type test as false, goes to Coerce, and the result is cast.
+    /// Reads one cell of gamefield_array.
     /// </summary>
     private game_stone stone_at(int x, int y)
     {
-        object value = gamefield_array.GetValue(x, y);
-        if (!(value is game_stone))
-        {
-            value = RuntimeServices.Coerce(value, typeof(game_stone));
-        }
-        return (game_stone)value;
+        return gamefield_array[x, y];
     }
 
     internal sealed partial class destroy_stone_generator : Boo.Lang.GenericGenerator<WaitForSeconds>
@@ -43,7 +35,7 @@ public partial class gamefield : MonoBehaviour
                         return false;
                     default:
                         // A cell outside the board ends the coroutine at once. The check has to
-                        // come before stone_at, or GetValue would be reading past the array
+                        // come before stone_at, or it would be reading past the array
                         // bounds.
                         if (temp_x < 0 || temp_x > self_.field_x - 1 || temp_y < 0 || temp_y > self_.field_y - 1)
                         {
@@ -85,7 +77,7 @@ public partial class gamefield : MonoBehaviour
                 // will not be queued again.
                 self_.stone_at(temp_x, temp_y).destroy_me(self_.quick_kill);
                 self_.stone_at(temp_x, temp_y).deleted = true;
-                self_.gamefield_destroy_mask.SetValue(false, temp_x, temp_y);
+                self_.gamefield_destroy_mask[temp_x, temp_y] = false;
                 // Unparents the coin before its stone's object goes away, so the coin survives to
                 // fly to the bag through move_coin.
                 if (self_.stone_at(temp_x, temp_y).got_coin && self_.stone_at(temp_x, temp_y).coin_object)
@@ -255,7 +247,7 @@ public partial class gamefield : MonoBehaviour
                         // New stones fill from the lowest free slot at the top upward. With
                         // field_y 8 and 3 deleted they take y 5, 6 and 7 in turn.
                         int new_y = self_.field_y - deleted_count;
-                        self_.gamefield_array.SetValue(new game_stone(), x, new_y);
+                        self_.gamefield_array[x, new_y] = new game_stone();
                         self_.stone_at(x, new_y).offset_y = new_y;
                         if (!self_.map_js.IsChallengeLevel)
                         {

@@ -65,7 +65,7 @@ public partial class gamefield : UnityEngine.MonoBehaviour
 			// unless time is frozen.
 			if (((0 <= UnityEngine.Mathf.Round(this.time_left - (UnityEngine.Time.time - this.start_time))) || this.freeze_time))
 			{
-				if (((bool)(this.clock_seconds)))
+				if (this.clock_seconds)
 				{
 					UnityEngine.Vector3 temp_vec = this.clock_seconds.transform.eulerAngles;
 					// The second hand makes one full turn per 60 seconds of remaining time,
@@ -74,7 +74,7 @@ public partial class gamefield : UnityEngine.MonoBehaviour
 					this.clock_seconds.transform.eulerAngles = temp_vec;
 				}
 				
-				if (((bool)(this.clock_minutes)))
+				if (this.clock_minutes)
 				{
 					UnityEngine.Vector3 temp_vec1 = this.clock_minutes.transform.eulerAngles;
 					// The minute hand makes one full turn per hour of remaining time.
@@ -82,21 +82,21 @@ public partial class gamefield : UnityEngine.MonoBehaviour
 					this.clock_minutes.transform.eulerAngles = temp_vec1;
 				}
 				
-				if (((bool)(this.clock_seconds_red)))
+				if (this.clock_seconds_red)
 				{
 					UnityEngine.Vector3 temp_vec2 = this.clock_seconds_red.transform.eulerAngles;
 					temp_vec2.z = ((((UnityEngine.Time.time - this.start_time) - this.time_left) / 60 + 1) * (- 360));
 					this.clock_seconds_red.transform.eulerAngles = temp_vec2;
 				}
 				
-				if (((bool)(this.clock_minutes_red)))
+				if (this.clock_minutes_red)
 				{
 					UnityEngine.Vector3 temp_vec3 = this.clock_minutes_red.transform.eulerAngles;
 					temp_vec3.z = (((UnityEngine.Time.time - this.start_time) - this.time_left) / 3600 * (- 360));
 					this.clock_minutes_red.transform.eulerAngles = temp_vec3;
 				}
 				
-				if (((bool)(this.clock_digital)))
+				if (this.clock_digital)
 				{
 					textmesh =  (UnityEngine.TextMesh)this.clock_digital.GetComponent(typeof(UnityEngine.TextMesh));
 					// Clamped so the readout never shows a negative minute count.
@@ -127,7 +127,7 @@ public partial class gamefield : UnityEngine.MonoBehaviour
 			
 			if ((!this.map_js.IsChallengeLevel) && current_level != 49)
 			{
-				if (((bool)(textmesh)))
+				if (textmesh)
 				{
 					textmesh.GetComponent<UnityEngine.Renderer>().enabled = true;
 				}
@@ -140,32 +140,32 @@ public partial class gamefield : UnityEngine.MonoBehaviour
 					// range, because clock_object_red is active afterwards.
 					if ((!this.clock_object_red.active))
 					{
-						if (((bool)(this.clock_object_red)))
+						if (this.clock_object_red)
 						{
 							this.clock_object_red.active = true;
 						}
 						
-						if (((bool)(this.clock_object)))
+						if (this.clock_object)
 						{
 							this.clock_object.active = false;
 						}
 						
-						if (((bool)(this.clock_seconds_red)))
+						if (this.clock_seconds_red)
 						{
 							this.clock_seconds_red.active = true;
 						}
 						
-						if (((bool)(this.clock_seconds)))
+						if (this.clock_seconds)
 						{
 							this.clock_seconds.active = false;
 						}
 						
-						if (((bool)(this.clock_minutes_red)))
+						if (this.clock_minutes_red)
 						{
 							this.clock_minutes_red.active = true;
 						}
 						
-						if (((bool)(this.clock_minutes)))
+						if (this.clock_minutes)
 						{
 							this.clock_minutes.active = false;
 						}
@@ -176,32 +176,32 @@ public partial class gamefield : UnityEngine.MonoBehaviour
 				}
 				else
 				{
-					if (((bool)(this.clock_object_red)))
+					if (this.clock_object_red)
 					{
 						this.clock_object_red.active = false;
 					}
 					
-					if (((bool)(this.clock_object)))
+					if (this.clock_object)
 					{
 						this.clock_object.active = true;
 					}
 					
-					if (((bool)(this.clock_seconds_red)))
+					if (this.clock_seconds_red)
 					{
 						this.clock_seconds_red.active = false;
 					}
 					
-					if (((bool)(this.clock_seconds)))
+					if (this.clock_seconds)
 					{
 						this.clock_seconds.active = true;
 					}
 					
-					if (((bool)(this.clock_minutes_red)))
+					if (this.clock_minutes_red)
 					{
 						this.clock_minutes_red.active = false;
 					}
 					
-					if (((bool)(this.clock_minutes)))
+					if (this.clock_minutes)
 					{
 						this.clock_minutes.active = true;
 					}
@@ -222,7 +222,7 @@ public partial class gamefield : UnityEngine.MonoBehaviour
 			else
 			{
 				// Challenge levels and level 49 have no clock, so every clock part is hidden.
-				if (((bool)(textmesh)))
+				if (textmesh)
 				{
 					textmesh.GetComponent<UnityEngine.Renderer>().enabled = false;
 				}
@@ -554,7 +554,7 @@ public partial class gamefield : UnityEngine.MonoBehaviour
 	private void multiplier_is_over()
 	{
 		this.start_multi = 0;
-		if (((bool)(this.current_multi_in_world)))
+		if (this.current_multi_in_world)
 		{
 			UnityEngine.Object.Destroy(this.current_multi_in_world);
 		}
@@ -701,7 +701,6 @@ public partial class gamefield : UnityEngine.MonoBehaviour
 	/// </summary>
 	private IEnumerator color_swap(string from, string to)
 	{
-		bool nu = true;
 		if (from == to)
 		{
 			yield break;
@@ -721,7 +720,7 @@ public partial class gamefield : UnityEngine.MonoBehaviour
 					this.gamefield_array[temp_x, temp_y].name = this.game_stones[id].name;
 					this.gamefield_array[temp_x, temp_y].graphic = this.game_stones[id].graphic;
 					UnityEngine.Object.Destroy(this.gamefield_array[temp_x, temp_y].@object.gameObject);
-					if (((bool)(this.color_swap_prefab)))
+					if (this.color_swap_prefab)
 					{
 						this.StartCoroutine_Auto(this.color_swap_effect(temp_x, temp_y));
 					}
@@ -762,12 +761,12 @@ public partial class gamefield : UnityEngine.MonoBehaviour
 							UnityEngine.Quaternion.identity) as UnityEngine.Transform;
 					}
 					
-					if (nu == this.gamefield_array[temp_x, temp_y].got_coin)
+					if (this.gamefield_array[temp_x, temp_y].got_coin)
 					{
 						this.place_coin(temp_x, temp_y);
 					}
 					
-					if (nu == this.gamefield_array[temp_x, temp_y].got_freeze_coin)
+					if (this.gamefield_array[temp_x, temp_y].got_freeze_coin)
 					{
 						this.gamefield_array[temp_x, temp_y].coin_object = UnityEngine.Object.Instantiate(
 							this.freeze_coin_prefab, 
@@ -782,7 +781,7 @@ public partial class gamefield : UnityEngine.MonoBehaviour
 						this.StartCoroutine_Auto(this.show_coin(this.gamefield_array[temp_x, temp_y].coin_object.gameObject));
 					}
 					
-					if (nu == this.gamefield_array[temp_x, temp_y].got_bomb_coin)
+					if (this.gamefield_array[temp_x, temp_y].got_bomb_coin)
 					{
 						this.gamefield_array[temp_x, temp_y].coin_object = UnityEngine.Object.Instantiate(
 							this.bomb_coin_prefab, 
@@ -795,7 +794,7 @@ public partial class gamefield : UnityEngine.MonoBehaviour
 						this.StartCoroutine_Auto(this.show_coin(this.gamefield_array[temp_x, temp_y].coin_object.gameObject));
 					}
 					
-					if (nu == this.gamefield_array[temp_x, temp_y].is_locked)
+					if (this.gamefield_array[temp_x, temp_y].is_locked)
 					{
 						this.gamefield_array[temp_x, temp_y].lock_me(this.locked_image);
 					}

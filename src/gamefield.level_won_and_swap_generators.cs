@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Boo.Lang;
-using Boo.Lang.Runtime;
 using UnityEngine;
 
 public partial class gamefield : MonoBehaviour
@@ -108,22 +107,11 @@ public partial class gamefield : MonoBehaviour
 			/// </summary>
 			private game_stone current_stone()
 			{
-				object stone = this.self_.gamefield_array.GetValue(new int[]
-				{
-					this.x,
-					this.y
-				});
-				if (!(stone is game_stone))
-				{
-					stone = RuntimeServices.Coerce(stone, typeof(game_stone));
-				}
-				return (game_stone)stone;
+				return this.self_.gamefield_array[this.x, this.y];
 			}
 
 			public override bool MoveNext()
 			{
-				// Flags on game_stone are compared with this true value.
-				bool nu = true;
 				bool resume = false;
 				switch (this._state)
 				{
@@ -194,11 +182,11 @@ public partial class gamefield : MonoBehaviour
 							{
 								this.current_stone().coin_object = UnityEngine.Object.Instantiate(this.self_.coin_10_prefab, this.self_.coin_10_prefab.position, Quaternion.identity) as Transform;
 							}
-							if (this.current_stone().got_coin == nu)
+							if (this.current_stone().got_coin)
 							{
 								this.self_.place_coin(this.x, this.y);
 							}
-							if (this.current_stone().got_freeze_coin == nu)
+							if (this.current_stone().got_freeze_coin)
 							{
 								this.current_stone().coin_object = UnityEngine.Object.Instantiate(this.self_.freeze_coin_prefab, this.self_.freeze_coin_prefab.position, Quaternion.identity) as Transform;
 								Transform transform = ((Component)this.current_stone().coin_object).transform;
@@ -208,7 +196,7 @@ public partial class gamefield : MonoBehaviour
 								((Component)this.current_stone().coin_object).transform.parent = this.current_stone().@object.transform;
 								this.self_.StartCoroutine_Auto(this.self_.show_coin(((Component)this.current_stone().coin_object).gameObject));
 							}
-							if (this.current_stone().got_bomb_coin == nu)
+							if (this.current_stone().got_bomb_coin)
 							{
 								this.current_stone().coin_object = UnityEngine.Object.Instantiate(this.self_.bomb_coin_prefab, this.self_.bomb_coin_prefab.position, Quaternion.identity) as Transform;
 								Transform transform = ((Component)this.current_stone().coin_object).transform;
@@ -216,7 +204,7 @@ public partial class gamefield : MonoBehaviour
 								((Component)this.current_stone().coin_object).transform.parent = this.current_stone().@object.transform;
 								this.self_.StartCoroutine_Auto(this.self_.show_coin(((Component)this.current_stone().coin_object).gameObject));
 							}
-							if (this.current_stone().is_locked == nu)
+							if (this.current_stone().is_locked)
 							{
 								this.current_stone().lock_me(this.self_.locked_image);
 							}

@@ -75,10 +75,10 @@ public partial class gamefield : MonoBehaviour {
     private void suck_all_coins_from_field() {
         for (int i = 0; i < field_x; i++) {
             for (int i2 = 0; i2 < field_y; i2++) {
-                if (((game_stone)gamefield_array.GetValue(i, i2)).got_coin) {
-                    if (((game_stone)gamefield_array.GetValue(i, i2)).coin_object) {
-                        ((game_stone)gamefield_array.GetValue(i, i2)).coin_object.parent = null;
-                        StartCoroutine(move_coin(((game_stone)gamefield_array.GetValue(i, i2)).coin_object.gameObject, ((game_stone)gamefield_array.GetValue(i, i2)).got_value));
+                if (gamefield_array[i, i2].got_coin) {
+                    if (gamefield_array[i, i2].coin_object) {
+                        gamefield_array[i, i2].coin_object.parent = null;
+                        StartCoroutine(move_coin(gamefield_array[i, i2].coin_object.gameObject, gamefield_array[i, i2].got_value));
                     }
                 }
             }
@@ -88,7 +88,7 @@ public partial class gamefield : MonoBehaviour {
     private bool has_tile_no_coins(int x, int y) {
         // A tile counts as free only if it has settled, is not marked for destruction, is not
         // deleted, and holds no coin of any kind.
-        if (((game_stone)gamefield_array.GetValue(x, y)).is_on_position() && !((bool)gamefield_destroy_mask.GetValue(x, y)) && !((game_stone)gamefield_array.GetValue(x, y)).deleted && !((game_stone)gamefield_array.GetValue(x, y)).got_coin && !((game_stone)gamefield_array.GetValue(x, y)).got_freeze_coin && !((game_stone)gamefield_array.GetValue(x, y)).got_bomb_coin) {
+        if (gamefield_array[x, y].is_on_position() && !gamefield_destroy_mask[x, y] && !gamefield_array[x, y].deleted && !gamefield_array[x, y].got_coin && !gamefield_array[x, y].got_freeze_coin && !gamefield_array[x, y].got_bomb_coin) {
             return true;
         }
         return false;
@@ -129,52 +129,51 @@ public partial class gamefield : MonoBehaviour {
     private IEnumerator create_bomb_coin(int x, int y, bool delay) {
         // With delay set, placement waits one frame.
         if (delay) yield return null;
-        ((game_stone)gamefield_array.GetValue(x, y)).got_bomb_coin = true;
-        ((game_stone)gamefield_array.GetValue(x, y)).is_locked = true;
-        ((game_stone)gamefield_array.GetValue(x, y)).lock_me(locked_image);
-        ((game_stone)gamefield_array.GetValue(x, y)).coin_object = Instantiate(bomb_coin_prefab, bomb_coin_prefab.position, Quaternion.identity) as Transform;
-        ((game_stone)gamefield_array.GetValue(x, y)).coin_object.transform.position = ((game_stone)gamefield_array.GetValue(x, y)).coin_object.transform.position + ((game_stone)gamefield_array.GetValue(x, y)).@object.transform.position;
-        ((game_stone)gamefield_array.GetValue(x, y)).coin_object.transform.parent = ((game_stone)gamefield_array.GetValue(x, y)).@object.transform;
+        gamefield_array[x, y].got_bomb_coin = true;
+        gamefield_array[x, y].is_locked = true;
+        gamefield_array[x, y].lock_me(locked_image);
+        gamefield_array[x, y].coin_object = Instantiate(bomb_coin_prefab, bomb_coin_prefab.position, Quaternion.identity) as Transform;
+        gamefield_array[x, y].coin_object.transform.position = gamefield_array[x, y].coin_object.transform.position + gamefield_array[x, y].@object.transform.position;
+        gamefield_array[x, y].coin_object.transform.parent = gamefield_array[x, y].@object.transform;
         // The bomb coin is placed at its prefab's offset from the tile and parented to it, so it
         // falls with the tile.
-        StartCoroutine(show_coin(((game_stone)gamefield_array.GetValue(x, y)).coin_object.gameObject));
+        StartCoroutine(show_coin(gamefield_array[x, y].coin_object.gameObject));
     }
 
     private IEnumerator destroy_block(int temp_x, int temp_y, float delay) {
         if (temp_x < 0 || temp_x > field_x - 1 || temp_y < 0 || temp_y > field_y - 1) yield break;
-        if (((game_stone)gamefield_array.GetValue(temp_x, temp_y)) == (game_stone)null)
+        if (gamefield_array[temp_x, temp_y] == null)
             yield break;
-        if (((game_stone)gamefield_array.GetValue(temp_x, temp_y)).deleted) yield break;
+        if (gamefield_array[temp_x, temp_y].deleted) yield break;
         // Clearing waits until no stone is still moving, so the stone being destroyed is in its
         // final cell.
         check_stones_in_place();
         while (!all_stones_in_place) yield return null;
         // Another request for this cell may have removed the stone during the wait.
-        if (((game_stone)gamefield_array.GetValue(temp_x, temp_y)).deleted) yield break;
-        if (((game_stone)gamefield_array.GetValue(temp_x, temp_y)).points > 0) {
-            StartCoroutine(show_points((int) (((game_stone) gamefield_array.GetValue(temp_x, temp_y)).points), new Vector3(temp_x, temp_y, 0), ((game_stone)gamefield_array.GetValue(temp_x, temp_y)).multiplier, ((game_stone)gamefield_array.GetValue(temp_x, temp_y)).multiplier_vec));
+        if (gamefield_array[temp_x, temp_y].deleted) yield break;
+        if (gamefield_array[temp_x, temp_y].points > 0) {
+            StartCoroutine(show_points((int)gamefield_array[temp_x, temp_y].points, new Vector3(temp_x, temp_y, 0), gamefield_array[temp_x, temp_y].multiplier, gamefield_array[temp_x, temp_y].multiplier_vec));
         }
-        ((game_stone)gamefield_array.GetValue(temp_x, temp_y)).destroy_me(quick_kill);
-        ((game_stone)gamefield_array.GetValue(temp_x, temp_y)).deleted = true;
+        gamefield_array[temp_x, temp_y].destroy_me(quick_kill);
+        gamefield_array[temp_x, temp_y].deleted = true;
         // Clearing the mask bit keeps the tile from being cleared twice in the same pass.
         gamefield_destroy_mask[temp_x, temp_y] = false;
-        if (((game_stone)gamefield_array.GetValue(temp_x, temp_y)).got_coin) {
-            if (((game_stone)gamefield_array.GetValue(temp_x, temp_y)).coin_object) {
-                ((game_stone)gamefield_array.GetValue(temp_x, temp_y)).coin_object.parent = null;
-                StartCoroutine(move_coin(((game_stone)gamefield_array.GetValue(temp_x, temp_y)).coin_object.gameObject, ((game_stone)gamefield_array.GetValue(temp_x, temp_y)).got_value));
+        if (gamefield_array[temp_x, temp_y].got_coin) {
+            if (gamefield_array[temp_x, temp_y].coin_object) {
+                gamefield_array[temp_x, temp_y].coin_object.parent = null;
+                StartCoroutine(move_coin(gamefield_array[temp_x, temp_y].coin_object.gameObject, gamefield_array[temp_x, temp_y].got_value));
             }
         }
-        if (((game_stone)gamefield_array.GetValue(temp_x, temp_y)).got_freeze_coin) {
+        if (gamefield_array[temp_x, temp_y].got_freeze_coin) {
             // Each frozen coin cleared adds freeze_coin_add_time to the freeze timer.
             freeze_coin_time += freeze_coin_add_time;
         }
-        if (((game_stone)gamefield_array.GetValue(temp_x, temp_y)).got_bomb_coin) {
+        if (gamefield_array[temp_x, temp_y].got_bomb_coin) {
         }
         yield return new WaitForSeconds(delay);
     }
 
     private IEnumerator destroy_blocks_set_for_delete(float delay) {
-        bool boolTemp = true;
         all_blocks_deleted = false;
         // When bombs went off, the clearing centre moves to the mean of their fuse cells.
         alter_start_pos_if_fuses();
@@ -183,7 +182,7 @@ public partial class gamefield : MonoBehaviour {
         for (int i = 0; i < 12; i++) {
             for (int temp_x = 0; temp_x < field_x; temp_x++) {
                 for (int temp_y = 0; temp_y < field_y; temp_y++) {
-                    if (Mathf.Round(Vector2.Distance(new Vector2(this.land_position.x, this.land_position.y), new Vector2(temp_x, temp_y))) == i && (bool)gamefield_destroy_mask.GetValue(temp_x, temp_y) == boolTemp) {
+                    if (Mathf.Round(Vector2.Distance(new Vector2(this.land_position.x, this.land_position.y), new Vector2(temp_x, temp_y))) == i && gamefield_destroy_mask[temp_x, temp_y]) {
                         tile_victims_in_this_combo++;
                         // With quick_kill all tiles in a ring start at once; otherwise each tile
                         // finishes, including its delay, before the next one starts.
@@ -206,8 +205,8 @@ public partial class gamefield : MonoBehaviour {
         int i = 0;
         for (int i2 = 0; i2 < field_x; i2++) {
             for (int i3 = 0; i3 < field_y; i3++) {
-                if (((game_stone)gamefield_array.GetValue(i2, i3)).got_bomb_fuse) {
-                    ((game_stone)gamefield_array.GetValue(i2, i3)).got_bomb_fuse = false;
+                if (gamefield_array[i2, i3].got_bomb_fuse) {
+                    gamefield_array[i2, i3].got_bomb_fuse = false;
                     i++;
                     values += new Vector2(i2, i3);
                 }
@@ -263,10 +262,10 @@ public partial class gamefield : MonoBehaviour {
         for (int i = 0; i < field_x; i++) {
             for (int i2 = 0; i2 < field_y; i2++) {
                 // Tiles named "empty" never match.
-                if (((game_stone)gamefield_array.GetValue(i, i2)).name != "empty") {
+                if (gamefield_array[i, i2].name != "empty") {
                     // A tile matches when both its neighbours on a row share its name; the run is
                     // then extended to the right until the name changes.
-                    if (i - 1 >= 0 && i + 1 < field_x && ((game_stone)gamefield_array.GetValue(i - 1, i2)).name == ((game_stone)gamefield_array.GetValue(i, i2)).name && ((game_stone)gamefield_array.GetValue(i + 1, i2)).name == ((game_stone)gamefield_array.GetValue(i, i2)).name) {
+                    if (i - 1 >= 0 && i + 1 < field_x && gamefield_array[i - 1, i2].name == gamefield_array[i, i2].name && gamefield_array[i + 1, i2].name == gamefield_array[i, i2].name) {
                         multiplier_to_tile(i, i2);
                         prepare_for_destruction(i - 1, i2);
                         prepare_for_destruction(i, i2);
@@ -274,7 +273,7 @@ public partial class gamefield : MonoBehaviour {
                         bool boolTemp = true;
                         for (int i3 = i + 1; i3 < field_x; i3++) {
                             if (!boolTemp) continue;
-                            if (((game_stone)gamefield_array.GetValue(i3, i2)).name == ((game_stone)gamefield_array.GetValue(i, i2)).name) {
+                            if (gamefield_array[i3, i2].name == gamefield_array[i, i2].name) {
                                 prepare_for_destruction(i3, i2);
                             } else {
                                 boolTemp = false;
@@ -283,7 +282,7 @@ public partial class gamefield : MonoBehaviour {
                         returnBool = true;
                     }
                     // The same check on the column, extended upward.
-                    if (i2 - 1 >= 0 && i2 + 1 < field_y && ((game_stone)gamefield_array.GetValue(i, i2 - 1)).name == ((game_stone)gamefield_array.GetValue(i, i2)).name && ((game_stone)gamefield_array.GetValue(i, i2 + 1)).name == ((game_stone)gamefield_array.GetValue(i, i2)).name) {
+                    if (i2 - 1 >= 0 && i2 + 1 < field_y && gamefield_array[i, i2 - 1].name == gamefield_array[i, i2].name && gamefield_array[i, i2 + 1].name == gamefield_array[i, i2].name) {
 
                         multiplier_to_tile(i, i2);
                         prepare_for_destruction(i, i2 - 1);
@@ -292,7 +291,7 @@ public partial class gamefield : MonoBehaviour {
                         bool boolTemp2 = true;
                         for (int i4 = i2 + 1; i4 < field_y; i4++) {
                             if (!boolTemp2) continue;
-                            if (((game_stone)gamefield_array.GetValue(i, i4)).name == ((game_stone)gamefield_array.GetValue(i, i2)).name) {
+                            if (gamefield_array[i, i4].name == gamefield_array[i, i2].name) {
                                 prepare_for_destruction(i, i4);
                             } else {
                                 boolTemp2 = false;
@@ -317,14 +316,14 @@ public partial class gamefield : MonoBehaviour {
 
     private void prepare_for_destruction(int x, int y) {
         if (x < 0 || x > field_x - 1 || y < 0 || y > field_y - 1) return;
-        ((game_stone)gamefield_array.GetValue(x, y)).points = points_a_block * (current_combo + 1);
+        gamefield_array[x, y].points = points_a_block * (current_combo + 1);
         gamefield_destroy_mask[x, y] = true;
         // A bomb coin in a cleared tile turns into a fuse and marks its eight neighbours, which
         // can set off other bombs in turn. The flag is cleared first, so a bomb never sets itself
         // off twice.
-        if (((game_stone)gamefield_array.GetValue(x, y)).got_bomb_coin) {
-            ((game_stone)gamefield_array.GetValue(x, y)).got_bomb_coin = false;
-            ((game_stone)gamefield_array.GetValue(x, y)).got_bomb_fuse = true;
+        if (gamefield_array[x, y].got_bomb_coin) {
+            gamefield_array[x, y].got_bomb_coin = false;
+            gamefield_array[x, y].got_bomb_fuse = true;
             prepare_for_destruction(x - 1, y - 1);
             prepare_for_destruction(x, y - 1);
             prepare_for_destruction(x + 1, y - 1);
@@ -342,8 +341,8 @@ public partial class gamefield : MonoBehaviour {
     }
 
     private void multiplier_to_tile(int x, int y) {
-        ((game_stone)gamefield_array.GetValue(x, y)).multiplier = true;
-        ((game_stone)gamefield_array.GetValue(x, y)).multiplier_vec = new Vector2(0, 1);
+        gamefield_array[x, y].multiplier = true;
+        gamefield_array[x, y].multiplier_vec = new Vector2(0, 1);
     }
 
     public IEnumerator show_points(int points, Vector3 position, bool multi, Vector2 multi_vec) {

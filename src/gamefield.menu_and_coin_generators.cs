@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Boo.Lang;
-using Boo.Lang.Runtime;
 using UnityEngine;
 
 public partial class gamefield : MonoBehaviour
@@ -160,12 +159,7 @@ public partial class gamefield : MonoBehaviour
 
             private game_stone stone_at(int x, int y)
             {
-                object value = self_.gamefield_array.GetValue(new int[2] { x, y });
-                if (!(value is game_stone))
-                {
-                    value = RuntimeServices.Coerce(value, typeof(game_stone));
-                }
-                return (game_stone)value;
+                return self_.gamefield_array[x, y];
             }
 
             /// <summary>
@@ -341,12 +335,7 @@ public partial class gamefield : MonoBehaviour
 
             private game_stone stone_at(int x, int y)
             {
-                object value = self_.gamefield_array.GetValue(new int[2] { x, y });
-                if (!(value is game_stone))
-                {
-                    value = RuntimeServices.Coerce(value, typeof(game_stone));
-                }
-                return (game_stone)value;
+                return self_.gamefield_array[x, y];
             }
 
             public override bool MoveNext()
@@ -378,7 +367,7 @@ public partial class gamefield : MonoBehaviour
                 self_.telescope_menu_button.SetActiveRecursively(false);
                 self_.activate_web_buttons(true);
                 Debug.Log("gameover");
-                if ((bool)self_.sound_game_over && self_.sound_active)
+                if (self_.sound_game_over && self_.sound_active)
                 {
                     AudioSource.PlayClipAtPoint(self_.sound_game_over, self_.transform.position);
                 }
@@ -404,7 +393,7 @@ public partial class gamefield : MonoBehaviour
                         // dont_move stays set on every stone, so the board logic leaves the flying
                         // stones alone.
                         stone_at(column, row).dont_move = true;
-                        if ((bool)stone_at(column, row).@object)
+                        if (stone_at(column, row).@object)
                         {
                             stone_at(column, row).@object.AddComponent(typeof(Rigidbody));
                             // The blast centre is the middle of the board, found by integer
@@ -471,7 +460,7 @@ public partial class gamefield : MonoBehaviour
                     self_.coins = coins_before;
                 }
                 self_.shutter.animation.Play("shutter_comes_down");
-                if ((bool)self_.menu_shutter_down_sound && self_.sound_active)
+                if (self_.menu_shutter_down_sound && self_.sound_active)
                 {
                     AudioSource.PlayClipAtPoint(self_.menu_shutter_down_sound, Vector3.zero);
                 }
@@ -563,7 +552,7 @@ public partial class gamefield : MonoBehaviour
                         // first, so nothing stays on top of the pause menu.
                         self_.deselect_weapon();
                         self_.StartCoroutine_Auto(self_.close_msg_prompt());
-                        if ((bool)self_.new_tutorial)
+                        if (self_.new_tutorial)
                         {
                             self_.StartCoroutine_Auto(self_.skip_tutorial());
                         }
@@ -595,7 +584,7 @@ public partial class gamefield : MonoBehaviour
                 self_.shutter.SetActiveRecursively(true);
                 self_.shutter_tex.renderer.material.mainTexture = self_.telescope_tex_paused;
                 self_.shutter.animation.Play("shutter_comes_down");
-                if ((bool)self_.menu_shutter_down_sound && self_.sound_active)
+                if (self_.menu_shutter_down_sound && self_.sound_active)
                 {
                     AudioSource.PlayClipAtPoint(self_.menu_shutter_down_sound, Vector3.zero);
                 }
@@ -658,7 +647,7 @@ public partial class gamefield : MonoBehaviour
                         self_.menu_open = true;
                         self_.shutter.SetActiveRecursively(true);
                         self_.shutter.animation.Play("shutter_comes_down");
-                        if ((bool)self_.menu_shutter_down_sound && self_.sound_active)
+                        if (self_.menu_shutter_down_sound && self_.sound_active)
                         {
                             AudioSource.PlayClipAtPoint(self_.menu_shutter_down_sound, Vector3.zero);
                         }
@@ -855,12 +844,7 @@ public partial class gamefield : MonoBehaviour
 
             private game_stone stone_at(int column, int row)
             {
-                object value = self_.gamefield_array.GetValue(new int[2] { column, row });
-                if (!(value is game_stone))
-                {
-                    value = RuntimeServices.Coerce(value, typeof(game_stone));
-                }
-                return (game_stone)value;
+                return self_.gamefield_array[column, row];
             }
 
             public override bool MoveNext()

@@ -39,19 +39,11 @@ public partial class gamefield : MonoBehaviour
             int temp_y = 0;
             while (temp_y < field_y)
             {
-                object temp_1 = gamefield_array.GetValue(temp_x, temp_y);
-                if (!(temp_1 is game_stone)) temp_1 = Boo.Lang.Runtime.RuntimeServices.Coerce(temp_1, typeof(game_stone));
-                (((game_stone)temp_1)).dont_move = true;
-                object temp_2 = gamefield_array.GetValue(temp_x, temp_y);
-                if (!(temp_2 is game_stone)) temp_2 = Boo.Lang.Runtime.RuntimeServices.Coerce(temp_2, typeof(game_stone));
-                if (((game_stone)temp_2).@object)
+                gamefield_array[temp_x, temp_y].dont_move = true;
+                if (gamefield_array[temp_x, temp_y].@object)
                 {
-                    object temp_3 = gamefield_array.GetValue(temp_x, temp_y);
-                    if (!(temp_3 is game_stone)) temp_3 = Boo.Lang.Runtime.RuntimeServices.Coerce(temp_3, typeof(game_stone));
-                    (((game_stone)temp_3)).@object.AddComponent(typeof(Rigidbody));
-                    object temp_4 = gamefield_array.GetValue(temp_x, temp_y);
-                    if (!(temp_4 is game_stone)) temp_4 = Boo.Lang.Runtime.RuntimeServices.Coerce(temp_4, typeof(game_stone));
-                    (((game_stone)temp_4)).@object.rigidbody.AddExplosionForce(5, new Vector3(field_x / 2, field_y / 2, 5), 0, 5, ForceMode.Impulse);
+                    gamefield_array[temp_x, temp_y].@object.AddComponent(typeof(Rigidbody));
+                    gamefield_array[temp_x, temp_y].@object.rigidbody.AddExplosionForce(5, new Vector3(field_x / 2, field_y / 2, 5), 0, 5, ForceMode.Impulse);
                 }
                 temp_y++;
             }
@@ -444,7 +436,6 @@ public partial class gamefield : MonoBehaviour
     /// </summary>
     private void menu_return_to_map()
     {
-        gamefield _this = this;
         if (game_over || !menu_open)
         {
             return;
@@ -453,7 +444,7 @@ public partial class gamefield : MonoBehaviour
         {
             StartCoroutine_Auto(open_the_map(1));
         }
-        StartCoroutine_Auto(_this.close_menu());
+        StartCoroutine_Auto(close_menu());
     }
     
     private IEnumerator menu_quit_game()
@@ -489,12 +480,11 @@ public partial class gamefield : MonoBehaviour
     
     private void menu_resume()
     {
-        gamefield _this = this;
         if (!menu_open)
         {
             return;
         }
-        StartCoroutine_Auto(_this.close_menu());
+        StartCoroutine_Auto(close_menu());
     }
     
     /// <summary>
@@ -558,7 +548,6 @@ public partial class gamefield : MonoBehaviour
     /// </summary>
     public virtual void load_save_game()
     {
-        gamefield _this = this;
         if (PlayerPrefs.HasKey("max level"))
         {
             max_level = PlayerPrefs.GetInt("max level");
@@ -606,7 +595,7 @@ public partial class gamefield : MonoBehaviour
             map_js.i_have_been_to_the_shop_at_least_once = PlayerPrefs.GetInt("i_have_been_to_the_shop_at_least_once");
             // After loading, a fresh 8x8 board is built, the game is paused and the map opens at
             // once.
-            _this.generate_gamefield(8, 8, true, -1);
+            generate_gamefield(8, 8, true, -1);
             paused = true;
             StartCoroutine_Auto(open_the_map(0));
             return;
@@ -629,10 +618,9 @@ public partial class gamefield : MonoBehaviour
     
     public virtual void message_inbox(string input)
     {
-        gamefield _this = this;
         if (input == "tutorial_close")
         {
-            _this.close_tutorial();
+            close_tutorial();
         }
     }
     
@@ -647,7 +635,6 @@ public partial class gamefield : MonoBehaviour
     /// </summary>
     public virtual IEnumerator ResetGame()
     {
-        gamefield _this = this;
         StartCoroutine_Auto(kill_all_blocks(true));
         // gamefield_is_working is only seen here after kill_all_blocks has started. That coroutine
         // only sets the destroy mask, so this wait depends on whatever reads that mask setting the
@@ -670,7 +657,7 @@ public partial class gamefield : MonoBehaviour
         trans_effect_renderer.enabled = true;
         trans_effect.animation.Play("opening");
         StartCoroutine_Auto(invis_renderer(trans_effect.animation, trans_effect_renderer));
-        _this.generate_gamefield(8, 8, true, -1);
+        generate_gamefield(8, 8, true, -1);
         new_tutorial = (GameObject)Instantiate(tutorial);
         metrics.LogPlay();
         metrics.LogCustomMetric("StartedTutorial", "Tutorial");
@@ -744,7 +731,6 @@ public partial class gamefield : MonoBehaviour
     
     public virtual void Start()
     {
-        gamefield _this = this;
         // Reads manager.instance here, in Start and not in Awake, because the manager may not have
         // set itself up yet during Awake.
         map_js = manager.instance.map_js;
@@ -755,13 +741,13 @@ public partial class gamefield : MonoBehaviour
         Application.targetFrameRate = 60;
         Application.runInBackground = true;
         // Challenges are cleared before loading, so missing keys still leave zeros.
-        _this.resetChallenges();
+        resetChallenges();
         load_save_game();
         // This overwrites the value set by ResetGame.
         next_lvl_score = next_level_scores[0];
         selected = Vector2.one * -1;
         gamefield_is_working = false;
-        _this.toggle_animation();
+        toggle_animation();
         return;
     }
     
@@ -771,7 +757,6 @@ public partial class gamefield : MonoBehaviour
     /// </summary>
     public virtual void switch_stone(Vector2 switcher, Vector2 with)
     {
-        gamefield _this = this;
         if (map_js.IsChallengeLevel && challenge_room_moves_left < 1)
         {
             return;
@@ -789,12 +774,8 @@ public partial class gamefield : MonoBehaviour
         }
         game_stone helpers = null;
         game_stone switcher_stone = null;
-        object temp_11 = gamefield_array.GetValue((int)(switcher.x), (int)(switcher.y));
-        if (!(temp_11 is game_stone)) temp_11 = Boo.Lang.Runtime.RuntimeServices.Coerce(temp_11, typeof(game_stone));
-        helpers = (((game_stone)temp_11));
-        object temp_12 = gamefield_array.GetValue((int)(with.x), (int)(with.y));
-        if (!(temp_12 is game_stone)) temp_12 = Boo.Lang.Runtime.RuntimeServices.Coerce(temp_12, typeof(game_stone));
-        switcher_stone = (((game_stone)temp_12));
+        helpers = gamefield_array[(int)switcher.x, (int)switcher.y];
+        switcher_stone = gamefield_array[(int)with.x, (int)with.y];
         Vector3 helpers_position = helpers.@object.transform.position;
         // The moving stones are drawn at different depths (-0.5 and -1), so they do not flicker
         // over each other as they cross.
@@ -803,25 +784,16 @@ public partial class gamefield : MonoBehaviour
         Vector3 switcher_stone_position = switcher_stone.@object.transform.position;
         switcher_stone_position.z = -1;
         switcher_stone.@object.transform.position = switcher_stone_position;
-        gamefield_array.SetValue(switcher_stone, (int)(switcher.x), (int)(switcher.y));
-        gamefield_array.SetValue(helpers, (int)(with.x), (int)(with.y));
-        object temp_13 = gamefield_array.GetValue((int)(with.x), (int)(with.y));
-        if (!(temp_13 is game_stone)) temp_13 = Boo.Lang.Runtime.RuntimeServices.Coerce(temp_13, typeof(game_stone));
-        (((game_stone)temp_13)).move_to((int)(with.x), (int)(with.y));
-        object temp_14 = gamefield_array.GetValue((int)(switcher.x), (int)(switcher.y));
-        if (!(temp_14 is game_stone)) temp_14 = Boo.Lang.Runtime.RuntimeServices.Coerce(temp_14, typeof(game_stone));
-        (((game_stone)temp_14)).move_to((int)(switcher.x), (int)(switcher.y));
+        gamefield_array[(int)switcher.x, (int)switcher.y] = switcher_stone;
+        gamefield_array[(int)with.x, (int)with.y] = helpers;
+        gamefield_array[(int)with.x, (int)with.y].move_to((int)with.x, (int)with.y);
+        gamefield_array[(int)switcher.x, (int)switcher.y].move_to((int)switcher.x, (int)switcher.y);
         hint_js.check_for_short_moves(switcher, with);
         // A swap costs one coin only when the two stones differ by name. In a challenge level
         // every swap costs a move.
         if (!map_js.IsChallengeLevel)
         {
-            object temp_15 = gamefield_array.GetValue((int)(switcher.x), (int)(switcher.y));
-            if (!(temp_15 is game_stone)) temp_15 = Boo.Lang.Runtime.RuntimeServices.Coerce(temp_15, typeof(game_stone));
-            string temp_16 = (((game_stone)temp_15)).name;
-            object temp_17 = gamefield_array.GetValue((int)(with.x), (int)(with.y));
-            if (!(temp_17 is game_stone)) temp_17 = Boo.Lang.Runtime.RuntimeServices.Coerce(temp_17, typeof(game_stone));
-            if (temp_16 != (((game_stone)temp_17)).name)
+            if (gamefield_array[(int)switcher.x, (int)switcher.y].name != gamefield_array[(int)with.x, (int)with.y].name)
             {
                 coins--;
             }
@@ -832,7 +804,7 @@ public partial class gamefield : MonoBehaviour
         }
         // land_position records where the player dropped the stone, for check_match.
         land_position = with;
-        StartCoroutine_Auto(_this.check_match());
+        StartCoroutine_Auto(check_match());
     }
     
     /// <summary>
@@ -843,7 +815,6 @@ public partial class gamefield : MonoBehaviour
     /// </summary>
     public virtual int move_row_down(int x, int y, int by)
     {
-        bool stop = true;
         next_possible_cpumove = Time.time + 0.5f;
         int i = 0;
         int what_to_say = 0;
@@ -851,24 +822,17 @@ public partial class gamefield : MonoBehaviour
         {
             if (i < field_y - 1)
             {
-                game_stone[,] temp_18 = gamefield_array;
-                object temp_19 = gamefield_array.GetValue(x, Mathf.Min(field_y - 1, i + by));
-                if (!(temp_19 is game_stone)) temp_19 = Boo.Lang.Runtime.RuntimeServices.Coerce(temp_19, typeof(game_stone));
-                temp_18.SetValue((((game_stone)temp_19)), x, i);
+                gamefield_array[x, i] = gamefield_array[x, Mathf.Min(field_y - 1, i + by)];
             }
             if (i == field_y - 1)
             {
-                gamefield_array.SetValue(new game_stone(), x, i);
+                gamefield_array[x, i] = new game_stone();
                 what_to_say--;
             }
-            object temp_20 = gamefield_array.GetValue(x, i);
-            if (!(temp_20 is game_stone)) temp_20 = Boo.Lang.Runtime.RuntimeServices.Coerce(temp_20, typeof(game_stone));
             // Only stones that are not deleted are sent to their new cell.
-            if ((((game_stone)temp_20)).deleted != stop)
+            if (!gamefield_array[x, i].deleted)
             {
-                object temp_21 = gamefield_array.GetValue(x, i);
-                if (!(temp_21 is game_stone)) temp_21 = Boo.Lang.Runtime.RuntimeServices.Coerce(temp_21, typeof(game_stone));
-                (((game_stone)temp_21)).move_to(x, i);
+                gamefield_array[x, i].move_to(x, i);
             }
         }
         return what_to_say;
@@ -888,7 +852,7 @@ public partial class gamefield : MonoBehaviour
         {
             for (int temp_y = 0; temp_y < field_y; temp_y++)
             {
-                gamefield_destroy_mask.SetValue(true, temp_x, temp_y);
+                gamefield_destroy_mask[temp_x, temp_y] = true;
             }
         }
         quick_kill = quick;

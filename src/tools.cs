@@ -10,18 +10,18 @@ public class tools
     public static bool int_to_bool(int i)
     {
         // Only exactly 1 maps to true; 2 or -1 give false.
-        return ((i == 1) ? 1 : 0) != 0;
+        return i == 1;
     }
     public static bool int_to_bool_inverse(int i)
     {
         // Only 0 means true here, so activate_obj(obj, 0) activates and any other value
         // deactivates.
-        return ((i == 0) ? 1 : 0) != 0;
+        return i == 0;
     }
     public static void activate_obj(GameObject obj, int val)
     {
-        bool state = ((bool) (int_to_bool_inverse(val)));
-        obj.SetActiveRecursively(((bool) (state)));
+        bool state = int_to_bool_inverse(val);
+        obj.SetActiveRecursively(state);
     }
     public void Main()
     {

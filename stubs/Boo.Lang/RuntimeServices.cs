@@ -6,12 +6,6 @@ namespace Boo.Lang.Runtime
 {
 	public static class RuntimeServices
 	{
-		public static object Coerce(object value, Type toType)
-		{
-			if (value == null || toType.IsInstanceOfType(value)) return value;
-			return Convert.ChangeType(value, toType);
-		}
-
 		/// <summary>Boo's truth rules: null, false, zero and "" are false.</summary>
 		public static bool ToBool(object value)
 		{
