@@ -70,7 +70,7 @@ public partial class gamefield : MonoBehaviour
                     // wrapping around.
                     int points = checked((int)self_.stone_at(temp_x, temp_y).points);
                     Vector3 position = new Vector3(temp_x, temp_y, 0f);
-                    self_.StartCoroutine_Auto(self_.show_points(points, position, self_.stone_at(temp_x, temp_y).multiplier, self_.stone_at(temp_x, temp_y).multiplier_vec));
+                    self_.StartCoroutine(self_.show_points(points, position, self_.stone_at(temp_x, temp_y).multiplier, self_.stone_at(temp_x, temp_y).multiplier_vec));
                 }
                 // Runs destroy_me before deleted is set, so the stone is still fully described
                 // while it removes itself. The cell is also dropped from the destroy mask so it
@@ -84,7 +84,7 @@ public partial class gamefield : MonoBehaviour
                 {
                     self_.stone_at(temp_x, temp_y).coin_object.parent = null;
                     GameObject coin = self_.stone_at(temp_x, temp_y).coin_object.gameObject;
-                    self_.StartCoroutine_Auto(self_.move_coin(coin, self_.stone_at(temp_x, temp_y).got_value));
+                    self_.StartCoroutine(self_.move_coin(coin, self_.stone_at(temp_x, temp_y).got_value));
                 }
                 // Every freeze coin destroyed adds another freeze_coin_add_time, so several of
                 // them stack up.
@@ -360,7 +360,7 @@ public partial class gamefield : MonoBehaviour
                     self_.current_combo++;
                     // move_and_check goes on to drop and check again, so the combo keeps growing
                     // for as long as new matches appear.
-                    self_.StartCoroutine_Auto(self_.move_and_check(self_.delay_stone_chainexplosion));
+                    self_.StartCoroutine(self_.move_and_check(self_.delay_stone_chainexplosion));
                 }
                 else
                 {
@@ -379,7 +379,7 @@ public partial class gamefield : MonoBehaviour
                     // Clears the working flag before coins are made and the combo counters are
                     // reset. create_coins gets the victim count before it is zeroed.
                     self_.gamefield_is_working = false;
-                    self_.StartCoroutine_Auto(self_.create_coins(self_.tile_victims_in_this_combo));
+                    self_.StartCoroutine(self_.create_coins(self_.tile_victims_in_this_combo));
                     self_.current_combo = 0;
                     self_.tile_victims_in_this_combo = 0;
                 }
@@ -677,7 +677,7 @@ public partial class gamefield : MonoBehaviour
                             // difference.
                             if (!(Mathf.Abs(Time.time - self_.start_time - self_.time_left) > 150f))
                             {
-                                self_.StartCoroutine_Auto(self_.addto_time(150f + (Time.time - self_.start_time - self_.time_left)));
+                                self_.StartCoroutine(self_.addto_time(150f + (Time.time - self_.start_time - self_.time_left)));
                             }
                             self_.next_lvl_score = self_.current_score + self_.next_level_scores[gamefield.current_level];
                             self_.change_background(gamefield.current_level);
@@ -744,7 +744,7 @@ public partial class gamefield : MonoBehaviour
                         return false;
                     case 2:
                         self_.deselect_weapon();
-                        self_.StartCoroutine_Auto(self_.open_map_begin());
+                        self_.StartCoroutine(self_.open_map_begin());
                         if (delay != 0f)
                         {
                             return Yield(3, new WaitForSeconds(1f));
@@ -757,7 +757,7 @@ public partial class gamefield : MonoBehaviour
                         self_.bad_combo_counter = 0;
                         return Yield(2, new WaitForSeconds(delay));
                 }
-                self_.map_js.StartCoroutine_Auto(self_.map_js.show_map());
+                self_.map_js.StartCoroutine(self_.map_js.show_map());
                 YieldDefault(1);
                 return false;
             }
@@ -813,8 +813,8 @@ public partial class gamefield : MonoBehaviour
                 }
                 Debug.Log("gamfield open  world map");
                 self_.showTransAnim("full");
-                self_.StartCoroutine_Auto(self_.open_map_begin());
-                self_.map_js.StartCoroutine_Auto(self_.map_js.show_world_map());
+                self_.StartCoroutine(self_.open_map_begin());
+                self_.map_js.StartCoroutine(self_.map_js.show_world_map());
                 YieldDefault(1);
                 return false;
             }

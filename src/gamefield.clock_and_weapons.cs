@@ -215,7 +215,7 @@ public partial class gamefield : UnityEngine.MonoBehaviour
 					&& (!this.game_over))) 
 				{
 					metrics.LogLevelCounterMetric("LevelDeathTime", current_level);
-					this.StartCoroutine_Auto(this.gameover("time", false));
+					this.StartCoroutine(this.gameover("time", false));
 				}
 				
 			}
@@ -485,7 +485,7 @@ public partial class gamefield : UnityEngine.MonoBehaviour
 					
 					if ((5 == id))
 					{
-						this.StartCoroutine_Auto(weapon_multiplier());
+						this.StartCoroutine(weapon_multiplier());
 					}
 					
 				}
@@ -597,7 +597,7 @@ public partial class gamefield : UnityEngine.MonoBehaviour
 				this.prepare_for_destruction(x - i, y);
 			}
 			
-			this.StartCoroutine_Auto(this.destroy_blocks_set_for_delete(0));
+			this.StartCoroutine(this.destroy_blocks_set_for_delete(0));
 		}
 
 		this.increase_combo();
@@ -634,7 +634,7 @@ public partial class gamefield : UnityEngine.MonoBehaviour
 			{
 				if (this.gamefield_array[temp_x, temp_y].name == search_for)
 				{
-					this.StartCoroutine_Auto(this.meteor(temp_x, temp_y));
+					this.StartCoroutine(this.meteor(temp_x, temp_y));
 					yield return new UnityEngine.WaitForSeconds(this.meteor_delay);
 				}
 				
@@ -676,7 +676,7 @@ public partial class gamefield : UnityEngine.MonoBehaviour
 				
 			}
 			
-			this.StartCoroutine_Auto(this.destroy_blocks_set_for_delete(0));
+			this.StartCoroutine(this.destroy_blocks_set_for_delete(0));
 			yield return new UnityEngine.WaitForSeconds(this.supernova_delay_tiles);
 		}
 
@@ -722,7 +722,7 @@ public partial class gamefield : UnityEngine.MonoBehaviour
 					UnityEngine.Object.Destroy(this.gamefield_array[temp_x, temp_y].@object.gameObject);
 					if (this.color_swap_prefab)
 					{
-						this.StartCoroutine_Auto(this.color_swap_effect(temp_x, temp_y));
+						this.StartCoroutine(this.color_swap_effect(temp_x, temp_y));
 					}
 					
 					this.gamefield_array[temp_x, temp_y].@object = UnityEngine.Object.Instantiate(
@@ -778,7 +778,7 @@ public partial class gamefield : UnityEngine.MonoBehaviour
 							this.gamefield_array[temp_x, temp_y].coin_object.transform.position 
 							+ this.gamefield_array[temp_x, temp_y].@object.transform.position;
 						this.gamefield_array[temp_x, temp_y].coin_object.transform.parent = this.gamefield_array[temp_x, temp_y].@object.transform;
-						this.StartCoroutine_Auto(this.show_coin(this.gamefield_array[temp_x, temp_y].coin_object.gameObject));
+						this.StartCoroutine(this.show_coin(this.gamefield_array[temp_x, temp_y].coin_object.gameObject));
 					}
 					
 					if (this.gamefield_array[temp_x, temp_y].got_bomb_coin)
@@ -791,7 +791,7 @@ public partial class gamefield : UnityEngine.MonoBehaviour
 							this.gamefield_array[temp_x, temp_y].coin_object.transform.position 
 							+ this.gamefield_array[temp_x, temp_y].@object.transform.position;
 						this.gamefield_array[temp_x, temp_y].coin_object.transform.parent = this.gamefield_array[temp_x, temp_y].@object.transform;
-						this.StartCoroutine_Auto(this.show_coin(this.gamefield_array[temp_x, temp_y].coin_object.gameObject));
+						this.StartCoroutine(this.show_coin(this.gamefield_array[temp_x, temp_y].coin_object.gameObject));
 					}
 					
 					if (this.gamefield_array[temp_x, temp_y].is_locked)
@@ -815,7 +815,7 @@ public partial class gamefield : UnityEngine.MonoBehaviour
 	private void weapon_fired(float delay)
 	{
 		this.weapon_active = false;
-		this.StartCoroutine_Auto(move_and_check(delay));
+		this.StartCoroutine(move_and_check(delay));
 	}
 
 	/// <summary>

@@ -160,7 +160,7 @@ public partial class gamefield : MonoBehaviour
 							UnityEngine.Object.Destroy(this.current_stone().@object.gameObject);
 							if (this.self_.color_swap_prefab != null)
 							{
-								this.self_.StartCoroutine_Auto(this.self_.color_swap_effect(this.x, this.y));
+								this.self_.StartCoroutine(this.self_.color_swap_effect(this.x, this.y));
 							}
 							game_stone swapped = this.current_stone();
 							swapped.@object = UnityEngine.Object.Instantiate(this.current_stone().graphic, new Vector3(this.x, this.y, 0f), Quaternion.identity) as GameObject;
@@ -194,7 +194,7 @@ public partial class gamefield : MonoBehaviour
 								// stone before the coin is parented to it.
 								transform.position = ((Component)this.current_stone().coin_object).transform.position + this.current_stone().@object.transform.position;
 								((Component)this.current_stone().coin_object).transform.parent = this.current_stone().@object.transform;
-								this.self_.StartCoroutine_Auto(this.self_.show_coin(((Component)this.current_stone().coin_object).gameObject));
+								this.self_.StartCoroutine(this.self_.show_coin(((Component)this.current_stone().coin_object).gameObject));
 							}
 							if (this.current_stone().got_bomb_coin)
 							{
@@ -202,7 +202,7 @@ public partial class gamefield : MonoBehaviour
 								Transform transform = ((Component)this.current_stone().coin_object).transform;
 								transform.position = ((Component)this.current_stone().coin_object).transform.position + this.current_stone().@object.transform.position;
 								((Component)this.current_stone().coin_object).transform.parent = this.current_stone().@object.transform;
-								this.self_.StartCoroutine_Auto(this.self_.show_coin(((Component)this.current_stone().coin_object).gameObject));
+								this.self_.StartCoroutine(this.self_.show_coin(((Component)this.current_stone().coin_object).gameObject));
 							}
 							if (this.current_stone().is_locked)
 							{

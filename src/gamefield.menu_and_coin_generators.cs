@@ -71,7 +71,7 @@ public partial class gamefield : MonoBehaviour
                         // This avoids a second close.
                         if (self_.msg_prompt_open)
                         {
-                            self_.StartCoroutine_Auto(self_.close_msg_prompt());
+                            self_.StartCoroutine(self_.close_msg_prompt());
                         }
                         YieldDefault(1);
                         return false;
@@ -473,7 +473,7 @@ public partial class gamefield : MonoBehaviour
                 // from an earlier prompt is not taken as the answer.
                 self_.no_pressed = false;
                 self_.yes_pressed = false;
-                self_.StartCoroutine_Auto(self_.shutter_show("tryagain"));
+                self_.StartCoroutine(self_.shutter_show("tryagain"));
                 return wait_for_answer();
             }
 
@@ -487,13 +487,13 @@ public partial class gamefield : MonoBehaviour
                 }
                 if (self_.no_pressed)
                 {
-                    self_.StartCoroutine_Auto(self_.close_menu());
-                    self_.StartCoroutine_Auto(self_.open_the_map(0.5f));
+                    self_.StartCoroutine(self_.close_menu());
+                    self_.StartCoroutine(self_.open_the_map(0.5f));
                 }
                 if (self_.yes_pressed)
                 {
-                    self_.StartCoroutine_Auto(self_.close_menu());
-                    self_.StartCoroutine_Auto(self_.start_new_lvl());
+                    self_.StartCoroutine(self_.close_menu());
+                    self_.StartCoroutine(self_.start_new_lvl());
                 }
                 YieldDefault(1);
                 return false;
@@ -551,10 +551,10 @@ public partial class gamefield : MonoBehaviour
                         // The weapon is deselected and the message prompt and tutorial are closed
                         // first, so nothing stays on top of the pause menu.
                         self_.deselect_weapon();
-                        self_.StartCoroutine_Auto(self_.close_msg_prompt());
+                        self_.StartCoroutine(self_.close_msg_prompt());
                         if (self_.new_tutorial)
                         {
-                            self_.StartCoroutine_Auto(self_.skip_tutorial());
+                            self_.StartCoroutine(self_.skip_tutorial());
                         }
                         self_.paused = true;
                         self_.telescope_renderer.enabled = true;
@@ -654,7 +654,7 @@ public partial class gamefield : MonoBehaviour
                         // Old answers are cleared before the restart prompt is shown.
                         self_.no_pressed = false;
                         self_.yes_pressed = false;
-                        self_.StartCoroutine_Auto(self_.shutter_show("restart"));
+                        self_.StartCoroutine(self_.shutter_show("restart"));
                         break;
                 }
                 if (!self_.no_pressed && !self_.yes_pressed)
@@ -663,15 +663,15 @@ public partial class gamefield : MonoBehaviour
                 }
                 if (self_.no_pressed)
                 {
-                    self_.StartCoroutine_Auto(self_.close_menu());
+                    self_.StartCoroutine(self_.close_menu());
                 }
                 if (self_.yes_pressed)
                 {
-                    self_.StartCoroutine_Auto(self_.close_menu());
+                    self_.StartCoroutine(self_.close_menu());
                     // all_stones_in_place is forced true before the save is deleted, so coroutines
                     // waiting for a settled board are not left stuck during the reset.
                     self_.all_stones_in_place = true;
-                    self_.StartCoroutine_Auto(self_.delete_save_game());
+                    self_.StartCoroutine(self_.delete_save_game());
                 }
                 YieldDefault(1);
                 return false;
@@ -715,7 +715,7 @@ public partial class gamefield : MonoBehaviour
                     default:
                         // kill_all_blocks runs as its own coroutine. Nothing below is reset until
                         // the board has stopped working.
-                        self_.StartCoroutine_Auto(self_.kill_all_blocks(true));
+                        self_.StartCoroutine(self_.kill_all_blocks(true));
                         break;
                 }
                 if (self_.gamefield_is_working)
@@ -738,7 +738,7 @@ public partial class gamefield : MonoBehaviour
                 self_.open_now = false;
                 self_.trans_effect_renderer.enabled = true;
                 self_.trans_effect.animation.Play("opening");
-                self_.StartCoroutine_Auto(self_.invis_renderer(self_.trans_effect.animation, self_.trans_effect_renderer));
+                self_.StartCoroutine(self_.invis_renderer(self_.trans_effect.animation, self_.trans_effect_renderer));
                 // The tutorial always starts on an 8 by 8 board.
                 self_.generate_gamefield(8, 8, true, -1);
                 // The tutorial object is created last, once the board it refers to exists.
@@ -784,7 +784,7 @@ public partial class gamefield : MonoBehaviour
                         return false;
                     case 2:
                         Debug.Log("savegame deleted");
-                        self_.StartCoroutine_Auto(self_.ResetGame());
+                        self_.StartCoroutine(self_.ResetGame());
                         YieldDefault(1);
                         return false;
                     default:
@@ -874,7 +874,7 @@ public partial class gamefield : MonoBehaviour
                 // to the stone makes it move along with it.
                 coin.position = coin.position + stone_at(x, y).@object.transform.position;
                 coin.parent = stone_at(x, y).@object.transform;
-                self_.StartCoroutine_Auto(self_.show_coin(coin.gameObject));
+                self_.StartCoroutine(self_.show_coin(coin.gameObject));
                 YieldDefault(1);
                 return false;
             }

@@ -108,7 +108,7 @@ public partial class gamefield : MonoBehaviour
             // cannot answer this one. Something outside this method has to set them.
             no_pressed = false;
             yes_pressed = false;
-            StartCoroutine_Auto(shutter_show("tryagain"));
+            StartCoroutine(shutter_show("tryagain"));
             // Polls once per frame until the player picks yes or no.
             while (!no_pressed && !yes_pressed)
             {
@@ -118,13 +118,13 @@ public partial class gamefield : MonoBehaviour
             // starts a new level.
             if (no_pressed)
             {
-                StartCoroutine_Auto(close_menu());
-                StartCoroutine_Auto(open_the_map(0.5f));
+                StartCoroutine(close_menu());
+                StartCoroutine(open_the_map(0.5f));
             }
             if (yes_pressed)
             {
-                StartCoroutine_Auto(close_menu());
-                StartCoroutine_Auto(start_new_lvl());
+                StartCoroutine(close_menu());
+                StartCoroutine(start_new_lvl());
             }
         }
     }
@@ -254,11 +254,11 @@ public partial class gamefield : MonoBehaviour
         // during the telescope animation does nothing.
         menu_opening = true;
         deselect_weapon();
-        StartCoroutine_Auto(close_msg_prompt());
+        StartCoroutine(close_msg_prompt());
         // new_tutorial is a GameObject, so this only runs while a tutorial instance still exists.
         if (new_tutorial)
         {
-            StartCoroutine_Auto(skip_tutorial());
+            StartCoroutine(skip_tutorial());
         }
         // paused is set first, so the game stops before the animations finish.
         paused = true;
@@ -362,22 +362,22 @@ public partial class gamefield : MonoBehaviour
         }
         no_pressed = false;
         yes_pressed = false;
-        StartCoroutine_Auto(shutter_show("restart"));
+        StartCoroutine(shutter_show("restart"));
         while (!no_pressed && !yes_pressed)
         {
             yield return null;
         }
         if (no_pressed)
         {
-            StartCoroutine_Auto(close_menu());
+            StartCoroutine(close_menu());
         }
         if (yes_pressed)
         {
-            StartCoroutine_Auto(close_menu());
+            StartCoroutine(close_menu());
             // all_stones_in_place is forced to true so anything waiting on it does not hang during
             // the reset.
             all_stones_in_place = true;
-            StartCoroutine_Auto(delete_save_game());
+            StartCoroutine(delete_save_game());
         }
     }
     
@@ -442,9 +442,9 @@ public partial class gamefield : MonoBehaviour
         }
         if (!on_map)
         {
-            StartCoroutine_Auto(open_the_map(1));
+            StartCoroutine(open_the_map(1));
         }
-        StartCoroutine_Auto(close_menu());
+        StartCoroutine(close_menu());
     }
     
     private IEnumerator menu_quit_game()
@@ -455,7 +455,7 @@ public partial class gamefield : MonoBehaviour
         }
         no_pressed = false;
         yes_pressed = false;
-        StartCoroutine_Auto(shutter_show("quit"));
+        StartCoroutine(shutter_show("quit"));
         while (!no_pressed && !yes_pressed)
         {
             yield return null;
@@ -464,14 +464,14 @@ public partial class gamefield : MonoBehaviour
         // and some platforms do not quit, so the pause screen is shown again one frame later.
         if (no_pressed)
         {
-            StartCoroutine_Auto(shutter_show("paused"));
+            StartCoroutine(shutter_show("paused"));
         }
         if (yes_pressed)
         {
             Application.Quit();
             Debug.Log("App Quit");
             yield return null;
-            StartCoroutine_Auto(shutter_show("paused"));
+            StartCoroutine(shutter_show("paused"));
         }
         // The flags are cleared so a later prompt starts fresh.
         no_pressed = false;
@@ -484,7 +484,7 @@ public partial class gamefield : MonoBehaviour
         {
             return;
         }
-        StartCoroutine_Auto(close_menu());
+        StartCoroutine(close_menu());
     }
     
     /// <summary>
@@ -597,11 +597,11 @@ public partial class gamefield : MonoBehaviour
             // once.
             generate_gamefield(8, 8, true, -1);
             paused = true;
-            StartCoroutine_Auto(open_the_map(0));
+            StartCoroutine(open_the_map(0));
             return;
         }
         Debug.Log("No Savegame Found");
-        StartCoroutine_Auto(ResetGame());
+        StartCoroutine(ResetGame());
     }
     
     /// <summary>
@@ -635,7 +635,7 @@ public partial class gamefield : MonoBehaviour
     /// </summary>
     public virtual IEnumerator ResetGame()
     {
-        StartCoroutine_Auto(kill_all_blocks(true));
+        StartCoroutine(kill_all_blocks(true));
         // gamefield_is_working is only seen here after kill_all_blocks has started. That coroutine
         // only sets the destroy mask, so this wait depends on whatever reads that mask setting the
         // flag.
@@ -656,7 +656,7 @@ public partial class gamefield : MonoBehaviour
         open_now = false;
         trans_effect_renderer.enabled = true;
         trans_effect.animation.Play("opening");
-        StartCoroutine_Auto(invis_renderer(trans_effect.animation, trans_effect_renderer));
+        StartCoroutine(invis_renderer(trans_effect.animation, trans_effect_renderer));
         generate_gamefield(8, 8, true, -1);
         new_tutorial = (GameObject)Instantiate(tutorial);
         metrics.LogPlay();
@@ -672,7 +672,7 @@ public partial class gamefield : MonoBehaviour
         PlayerPrefs.DeleteAll();
         yield return new WaitForSeconds(1);
         Debug.Log("savegame deleted");
-        StartCoroutine_Auto(ResetGame());
+        StartCoroutine(ResetGame());
     }
     
     /// <summary>
@@ -804,7 +804,7 @@ public partial class gamefield : MonoBehaviour
         }
         // land_position records where the player dropped the stone, for check_match.
         land_position = with;
-        StartCoroutine_Auto(check_match());
+        StartCoroutine(check_match());
     }
     
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityScript.Lang;
 
 [Serializable]
 public class sound_script
@@ -23,7 +22,7 @@ public class sound_script
                     // Random.Range with int bounds excludes the max, so the index lies in
                     // 0..length-1; the round does nothing. An empty sounds array makes this index
                     // out of range.
-                    audio.clip = sounds[(int)Mathf.Round(UnityEngine.Random.Range(0, Extensions.get_length(sounds)))];
+                    audio.clip = sounds[(int)Mathf.Round(UnityEngine.Random.Range(0, sounds.Length))];
                     // The float overload includes both ends; the default (1,1) always gives pitch
                     // 1.
                     audio.pitch = UnityEngine.Random.Range(pitch_fromto.x, pitch_fromto.y);

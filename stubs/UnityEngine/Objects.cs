@@ -232,11 +232,6 @@ namespace UnityEngine
 			return Engine.start_coroutine(this, routine);
 		}
 
-		public Coroutine StartCoroutine_Auto(IEnumerator routine)
-		{
-			return Engine.start_coroutine(this, routine);
-		}
-
 		public static void print(object message)
 		{
 			Debug.Log(message);
