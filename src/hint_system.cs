@@ -36,14 +36,6 @@ public partial class hint_system : MonoBehaviour
 
 	public static bool people_get_it_moves;
 
-	public hint_system()
-	{
-	}
-
-	static hint_system()
-	{
-	}
-
 	public virtual void open_hint(int the_hint)
 	{
 		// No hints are shown during challenge levels.
@@ -200,9 +192,5 @@ public partial class hint_system : MonoBehaviour
 			UnityEngine.Object.Destroy(this.new_weapon_ready_fx);
 			this.new_weapon_ready_fx = null;
 		}
-	}
-
-	public virtual void Main()
-	{
 	}
 }

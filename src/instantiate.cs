@@ -252,11 +252,4 @@ public class instantiate : MonoBehaviour
 	{
 		GameObject applause = Instantiate (obj_level_up_applause, position_level_up.transform.position, Quaternion.identity) as GameObject;
 	}
-
-	/// <summary>
-	/// Empty; holds no set-up or per-frame logic.
-	/// </summary>
-	public virtual void Main ()
-	{
-	}
 }

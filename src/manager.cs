@@ -20,8 +20,4 @@ public class manager : MonoBehaviour
 	{
 		instance = this;
 	}
-
-	public virtual void Main ()
-	{
-	}
 }

@@ -31,7 +31,4 @@ public class sound_script
             }
         }
     }
-    public void Main()
-    {
-    }
 }

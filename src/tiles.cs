@@ -28,7 +28,4 @@ public class tiles
             spawned = UnityEngine.Object.Instantiate(fx_3, transform.position + new Vector3(fx_3.transform.position.x, fx_3.transform.position.y, fx_3.transform.position.z), Quaternion.identity) as GameObject;
         }
     }
-    public void Main()
-    {
-    }
 }

@@ -22,7 +22,4 @@ public class tools
         bool state = int_to_bool_inverse(val);
         obj.SetActiveRecursively(state);
     }
-    public void Main()
-    {
-    }
 }
