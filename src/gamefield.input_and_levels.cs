@@ -794,9 +794,9 @@ public partial class gamefield : MonoBehaviour
     /// </summary>
     private void LevelCompletedEnd()
     {
-        button_name clicked_button = this.map_js.worlds[this.map_js.worldNb].levels[7].level_gameObject.GetComponent<button_name>();
-        int num = clicked_button.number;
-        if (gamefield.current_level >= num)
+        button_name last_level_button = this.map_js.worlds[this.map_js.worldNb].levels[7].level_gameObject.GetComponent<button_name>();
+        int last_level_number = last_level_button.number;
+        if (gamefield.current_level >= last_level_number)
         {
             this.StartCoroutine(this.open_the_world_map(3));
 
@@ -814,7 +814,7 @@ public partial class gamefield : MonoBehaviour
     /// </summary>
     private void update_score_gfx()
     {
-        string text1 = (string.Empty) + this.current_score;
+        string score_text = (string.Empty) + this.current_score;
 
         int i = 0;
         // Example: for a score of 345 (length 3), places 10, 11 and 12 read characters 0, 1 and 2.
@@ -908,55 +908,55 @@ public partial class gamefield : MonoBehaviour
             }
             // The score has at most 10 digits, so this is 12 - length: only the rightmost "length"
             // slots get a digit, and the leading slots stay blank.
-            if (place > Mathf.Abs(text1.Length - 12))
+            if (place > Mathf.Abs(score_text.Length - 12))
             {
                 if (place == 12)
                 {
-                    this.score_number1[int.Parse(text1.Substring(place - 13 + text1.Length, 1))].renderer.enabled = true;
+                    this.score_number1[int.Parse(score_text.Substring(place - 13 + score_text.Length, 1))].renderer.enabled = true;
                 }
                 if (place == 11)
                 {
-                    this.score_number2[int.Parse(text1.Substring(place - 13 + text1.Length, 1))].renderer.enabled = true;
+                    this.score_number2[int.Parse(score_text.Substring(place - 13 + score_text.Length, 1))].renderer.enabled = true;
                 }
                 if (place == 10)
                 {
-                    this.score_number3[int.Parse(text1.Substring(place - 13 + text1.Length, 1))].renderer.enabled = true;
+                    this.score_number3[int.Parse(score_text.Substring(place - 13 + score_text.Length, 1))].renderer.enabled = true;
                 }
                 if (place == 9)
                 {
-                    this.score_number4[int.Parse(text1.Substring(place - 13 + text1.Length, 1))].renderer.enabled = true;
+                    this.score_number4[int.Parse(score_text.Substring(place - 13 + score_text.Length, 1))].renderer.enabled = true;
                 }
                 if (place == 8)
                 {
-                    this.score_number5[int.Parse(text1.Substring(place - 13 + text1.Length, 1))].renderer.enabled = true;
+                    this.score_number5[int.Parse(score_text.Substring(place - 13 + score_text.Length, 1))].renderer.enabled = true;
                 }
                 if (place == 7)
                 {
-                    this.score_number6[int.Parse(text1.Substring(place - 13 + text1.Length, 1))].renderer.enabled = true;
+                    this.score_number6[int.Parse(score_text.Substring(place - 13 + score_text.Length, 1))].renderer.enabled = true;
                 }
                 if (place == 6)
                 {
-                    this.score_number7[int.Parse(text1.Substring(place - 13 + text1.Length, 1))].renderer.enabled = true;
+                    this.score_number7[int.Parse(score_text.Substring(place - 13 + score_text.Length, 1))].renderer.enabled = true;
                 }
                 if (place == 5)
                 {
-                    this.score_number8[int.Parse(text1.Substring(place - 13 + text1.Length, 1))].renderer.enabled = true;
+                    this.score_number8[int.Parse(score_text.Substring(place - 13 + score_text.Length, 1))].renderer.enabled = true;
                 }
                 if (place == 4)
                 {
-                    this.score_number9[int.Parse(text1.Substring(place - 13 + text1.Length, 1))].renderer.enabled = true;
+                    this.score_number9[int.Parse(score_text.Substring(place - 13 + score_text.Length, 1))].renderer.enabled = true;
                 }
                 if (place == 3)
                 {
-                    this.score_number10[int.Parse(text1.Substring(place - 13 + text1.Length, 1))].renderer.enabled = true;
+                    this.score_number10[int.Parse(score_text.Substring(place - 13 + score_text.Length, 1))].renderer.enabled = true;
                 }
                 if (place == 2)
                 {
-                    this.score_number11[int.Parse(text1.Substring(place - 13 + text1.Length, 1))].renderer.enabled = true;
+                    this.score_number11[int.Parse(score_text.Substring(place - 13 + score_text.Length, 1))].renderer.enabled = true;
                 }
                 if (place == 1)
                 {
-                    this.score_number12[int.Parse(text1.Substring(place - 13 + text1.Length, 1))].renderer.enabled = true;
+                    this.score_number12[int.Parse(score_text.Substring(place - 13 + score_text.Length, 1))].renderer.enabled = true;
                 }
             }
 

@@ -772,20 +772,20 @@ public partial class gamefield : MonoBehaviour
         {
             AudioSource.PlayClipAtPoint(sound_tile_swap, transform.position);
         }
-        game_stone helpers = null;
         game_stone switcher_stone = null;
-        helpers = gamefield_array[(int)switcher.x, (int)switcher.y];
-        switcher_stone = gamefield_array[(int)with.x, (int)with.y];
-        Vector3 helpers_position = helpers.@object.transform.position;
+        game_stone with_stone = null;
+        switcher_stone = gamefield_array[(int)switcher.x, (int)switcher.y];
+        with_stone = gamefield_array[(int)with.x, (int)with.y];
+        Vector3 switcher_stone_position = switcher_stone.@object.transform.position;
         // The moving stones are drawn at different depths (-0.5 and -1), so they do not flicker
         // over each other as they cross.
-        helpers_position.z = -0.5f;
-        helpers.@object.transform.position = helpers_position;
-        Vector3 switcher_stone_position = switcher_stone.@object.transform.position;
-        switcher_stone_position.z = -1;
+        switcher_stone_position.z = -0.5f;
         switcher_stone.@object.transform.position = switcher_stone_position;
-        gamefield_array[(int)switcher.x, (int)switcher.y] = switcher_stone;
-        gamefield_array[(int)with.x, (int)with.y] = helpers;
+        Vector3 with_stone_position = with_stone.@object.transform.position;
+        with_stone_position.z = -1;
+        with_stone.@object.transform.position = with_stone_position;
+        gamefield_array[(int)switcher.x, (int)switcher.y] = with_stone;
+        gamefield_array[(int)with.x, (int)with.y] = switcher_stone;
         gamefield_array[(int)with.x, (int)with.y].move_to((int)with.x, (int)with.y);
         gamefield_array[(int)switcher.x, (int)switcher.y].move_to((int)switcher.x, (int)switcher.y);
         hint_js.check_for_short_moves(switcher, with);
